@@ -1,0 +1,45 @@
+using Valberio.Lansatix.Core.Controls;
+using Valberio.Lansatix.Core.ViewModels;
+using System.ComponentModel;
+using System.Threading;
+
+namespace Valberio.Lansatix.Core.Commands.Devices.NGC3Commands
+{
+    public class BakeCommand : BaseCommand
+    {
+        private readonly NGC3ViewModel _viewmodel;
+
+        public BakeCommand(NGC3ViewModel viewmodel)
+        {
+            _viewmodel = viewmodel;
+            _viewmodel.PropertyChanged += _viewmodel_PropertyChanged;
+        }
+
+        private void _viewmodel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnCanExecuteChanged();
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return !_viewmodel.isDummy;
+        }
+
+        public override void Execute(object parameter)
+        {
+            if (_viewmodel.Remote)
+            {
+                _viewmodel.smdService.Enqueue(() =>
+                {
+                    _viewmodel.Device.ngc3controller.SetBake(!_viewmodel.BakeRunning);
+
+                    Thread.Sleep(100);
+                });
+            }
+            else
+            {
+                Mk_MessageBox.Show("Device must be in bake mode to use this function.", Mk_MessageBox.MessageBoxIcons.Info, "");
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using Valberio.Lansatix.Core.Controls;
+using Valberio.Lansatix.Core.ViewModels;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
+{
+    public class SendProgramCommand : BaseCommand
+    {
+        private readonly SMD210WorkspaceViewModel _viewmodel;
+
+        public SendProgramCommand(SMD210WorkspaceViewModel viewmodel)
+        {
+            _viewmodel = viewmodel;
+
+            _viewmodel.ProjectViewModel.Dvm.PropertyChanged += _viewmodel_PropertyChanged;
+        }
+
+        private void _viewmodel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnCanExecuteChanged();
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return _viewmodel.ProjectViewModel.Dvm.SMD210Selected && _viewmodel.killed && _viewmodel.ProjectViewModel.Dvm.DevicesNeedDisconnecting;
+        }
+
+        public override void Execute(object parameter)
+        {
+            if (_viewmodel.ProjectViewModel.Dvm.SelectedSMD210.Count == 1)
+            {
+                _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate
+                {
+                    _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Programming();
+                });
+
+                foreach (var line in _viewmodel.SMD210Code)
+                {
+                    _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate
+                    {
+                        _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Send(line.Code, line.Arguments);
+                    });
+                }
+
+                _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate { _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Programming(); });
+
+                Mk_MessageBox.Show("Program sent successfully.", Mk_MessageBox.MessageBoxIcons.Info);
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.IO;
+using Valberio.Lansatix.Core.ViewModels;
+using System.Windows.Forms;
+
+namespace Valberio.Lansatix.Core.Commands.Project
+{
+    public class BrowseFirmwareCommand : BaseCommand
+    {
+        private readonly FirmwareViewModel _viewmodel;
+
+        public BrowseFirmwareCommand(FirmwareViewModel viewmodel)
+        {
+            _viewmodel = viewmodel;
+        }
+        public override bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public override void Execute(object parameter)
+        {
+
+            OpenFileDialog ofd1 = new OpenFileDialog
+            {
+                Filter = " hex (*.hex) | *.hex| All files (*.*) | *.*",
+                ShowHelp = false
+            };
+            if (ofd1.ShowDialog() == DialogResult.OK)
+            {
+                    _viewmodel.FileName = Path.GetFileName(ofd1.FileName);
+                    if (Path.GetExtension(ofd1.FileName) == ".hex")
+                    {
+                        _viewmodel.CorrectFile = true;
+                    }
+                    else
+                    {
+                        _viewmodel.CorrectFile = false;
+                    }
+
+
+            }
+
+        }
+
+
+    }
+}

@@ -1,0 +1,237 @@
+using Valberio.Lansatix.Core.ViewModels;
+using Newtonsoft.Json;
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Valberio.Lansatix.Core.Commands.Project
+{
+    public class ImportSettingsCommand : BaseCommand
+    {
+        private readonly DevicePropertiesViewModel _viewmodel;
+
+        public ImportSettingsCommand(DevicePropertiesViewModel viewmodel)
+        {
+            _viewmodel = viewmodel;
+            _viewmodel.PropertyChanged += _viewmodel_PropertyChanged;
+        }
+
+        private void _viewmodel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnCanExecuteChanged();
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return _viewmodel.SelectedDevices.Count > 0;
+        }
+
+        public override void Execute(object parameter)
+        {
+            OpenFileDialog saveFile = new OpenFileDialog() { Filter = " Json (*.Json) | *.Json| All files (*.*) | *.*", ShowHelp = false};
+
+            if (saveFile.ShowDialog() == DialogResult.OK)
+            {
+                if (saveFile.FileName.EndsWith(".Json"))
+                {
+                    try
+                    {
+                        string Data = System.IO.File.ReadAllText(saveFile.FileName);
+
+                        if (_viewmodel.SelectedDevices[0].Device.smd4Controller != null)
+                        {
+                            var set = JsonConvert.DeserializeObject<System.Collections.Generic.List<settingsSMD4>>(Data, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None, NullValueHandling = NullValueHandling.Ignore });
+
+                            foreach (var device in _viewmodel.SelectedDevices)
+                            {
+                                _viewmodel.importing = true;
+                                _viewmodel.DeviceName = set[0].DeviceName;
+                                _viewmodel.GlobalLimits = set[0].GlobalLimits;
+                                _viewmodel.SelectedDevices[0].GlobalLimits = (bool)set[0].GlobalLimits;
+                                _viewmodel.LimitPositive = set[0].LimitPositive;
+                                _viewmodel.SelectedDevices[0].LimitPositive = set[0].LimitPositive;
+                                _viewmodel.LimitPositiveEnable = set[0].LimitPositiveEnable;
+                                _viewmodel.SelectedDevices[0].LimitPositiveEnable = (bool)set[0].LimitPositiveEnable;
+                                _viewmodel.LimitPositivePolaritySMD4 = set[0].LimitPositivePolaritySMD4;
+                                _viewmodel.SelectedDevices[0].LimitPositivePolaritySMD4 = (bool)set[0].LimitPositivePolaritySMD4;
+                                _viewmodel.PositiveTag = set[0].PositiveTag;
+                                _viewmodel.SelectedDevices[0].PositiveTag = set[0].PositiveTag;
+
+                                _viewmodel.LimitNegative = set[0].LimitNegative;
+                                _viewmodel.SelectedDevices[0].LimitNegative = set[0].LimitNegative;
+                                _viewmodel.LimitNegativeEnable = set[0].LimitnegativeEnable;
+                                _viewmodel.SelectedDevices[0].LimitNegativeEnable = (bool)set[0].LimitnegativeEnable;
+                                _viewmodel.LimitNegativePolaritySMD4 = set[0].LimitNegativePolaritySMD4;
+                                _viewmodel.SelectedDevices[0].LimitNegativePolaritySMD4 = (bool)set[0].LimitNegativePolaritySMD4;
+                                _viewmodel.NegativeTag = set[0].NegativeTag;
+                                _viewmodel.SelectedDevices[0].NegativeTag = set[0].NegativeTag;
+                                _viewmodel.BakeTemp = set[0].Baketemp;
+                                _viewmodel.SelectedDevices[0].BakeTemp = (bool)set[0].Baketemp;
+
+                                _viewmodel.StepInterpolationSMD4 = set[0].StepInterpolationSMD4;
+                                _viewmodel.SelectedDevices[0].StepInterpolationSMD4 = (bool)set[0].StepInterpolationSMD4;
+
+                                _viewmodel.StepEdgeSMD4 = set[0].StepEdgeSMD4;
+                                _viewmodel.SelectedDevices[0].StepEdgeSMD4 = (bool)set[0].StepEdgeSMD4;
+
+                                _viewmodel.BoostEnableSMD4 = set[0].BoostEnableSMD4;
+                                _viewmodel.SelectedDevices[0].BoostEnableSMD4 = (bool)set[0].BoostEnableSMD4;
+
+                                _viewmodel.RSModeSMD4 = set[0].RSModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsSerialRsMode = (bool)set[0].RSModeSMD4;
+
+                                _viewmodel.LimitStopModeSMD4 = set[0].LimitStopModeSMD4;
+                                _viewmodel.SelectedDevices[0].LimitStopModeSMD4 = (bool)set[0].LimitStopModeSMD4;
+
+                                _viewmodel.DeviceModeSMD4 = set[0].DeviceModeSMD4.Value;
+
+                                _viewmodel.SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode;
+                                _viewmodel.SelectedDevices[0].SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode.Value;
+
+                                _viewmodel.JoystickEnable = set[0].JoystickAutoSelect;
+                                _viewmodel.SelectedDevices[0].JoystickEnable = (bool)set[0].JoystickAutoSelect;
+
+                                _viewmodel.UseExternal = set[0].UseExternal;
+                                _viewmodel.SelectedDevices[0].UseExternal = (bool)set[0].UseExternal;
+
+                                _viewmodel.RunCurrent = set[0].RunCurrent;
+                                _viewmodel.SelectedDevices[0].RunCurrent = (double)set[0].RunCurrent;
+
+                                _viewmodel.HoldCurrent = set[0].HoldCurrent;
+                                _viewmodel.SelectedDevices[0].HoldCurrent = (double)set[0].HoldCurrent;
+
+                                _viewmodel.AccelerationCurrent = set[0].AccelerationCurrent;
+                                _viewmodel.SelectedDevices[0].AccelerationCurrent = (double)set[0].AccelerationCurrent;
+
+                                _viewmodel.CurrentReductionDelay = set[0].CurrentReductionDelay;
+                                _viewmodel.SelectedDevices[0].CurrentReductionDelay = (double)set[0].CurrentReductionDelay;
+
+                                _viewmodel.PowerDownDelay = set[0].PowerDownDelay;
+                                _viewmodel.SelectedDevices[0].PowerDownDelay = (double)set[0].PowerDownDelay;
+
+                                _viewmodel.FreewheelSMD4 = set[0].FreewheelSMD4;
+                                _viewmodel.SelectedDevices[0].FreewheelSMD4 = (bool)set[0].FreewheelSMD4;
+
+                                _viewmodel.TemperatureSensorSMD4 = set[0].TemperatureSensorSMD4;
+                                _viewmodel.SelectedDevices[0].TemperatureSensorSMD4 = (bool)set[0].TemperatureSensorSMD4;
+
+                                _viewmodel.AccelerationTime = set[0].AccelerationTime;
+                                _viewmodel.SelectedDevices[0].AccelerationTime = (double)set[0].AccelerationTime;
+
+                                _viewmodel.DecelerationTime = set[0].DecelerationTime;
+                                _viewmodel.SelectedDevices[0].DecelerationTime = (double)set[0].DecelerationTime;
+
+                                _viewmodel.StartFrequency = set[0].StartFrequency;
+                                _viewmodel.SelectedDevices[0].StartFrequency = (double)set[0].StartFrequency;
+
+                                _viewmodel.Acceleration = set[0].Acceleration;
+                                _viewmodel.SelectedDevices[0].Acceleration = (double)set[0].Acceleration;
+
+                                _viewmodel.StepFrequency = set[0].StepFrequency;
+                                _viewmodel.SelectedDevices[0].StepFrequency = (double)set[0].StepFrequency;
+
+                                _viewmodel.Deceleration = set[0].Deceleration;
+                                _viewmodel.SelectedDevices[0].Deceleration = (double)set[0].Deceleration;
+
+                                _viewmodel.StopFrequency = set[0].StopFrequency;
+                                _viewmodel.SelectedDevices[0].StopFrequency = (double)set[0].StopFrequency;
+
+                                _viewmodel.WaitTime = set[0].WaitTime;
+                                _viewmodel.SelectedDevices[0].WaitTime = (double)set[0].WaitTime;
+
+                                _viewmodel.FullStepTransition = set[0].FullStepTransition;
+                                _viewmodel.SelectedDevices[0].FullStepTransition = (double)set[0].FullStepTransition;
+
+                                _viewmodel.FullToMicroTransition = set[0].FullToMicroTransition;
+                                _viewmodel.SelectedDevices[0].FullToMicroTransition = (double)set[0].FullToMicroTransition;
+
+                                _viewmodel.MicroStepResolutionSMD4 = set[0].MicroStepResolutionSMD4;
+                                _viewmodel.SelectedDevices[0].MicroStepResolutionSMD4 = (bool)set[0].MicroStepResolutionSMD4;
+
+                                _viewmodel.USBModeSMD4 = set[0].USBModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsUsbProtocol = (bool)set[0].USBModeSMD4;
+                                _viewmodel.SERModeSMD4 = set[0].SERModeSMD4;
+
+                                _viewmodel.SelectedDevices[0].Smd4ComsSerialProtocol = (bool)set[0].SERModeSMD4;
+
+                                _viewmodel.ETHModeSMD4 = set[0].ETHModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsNetProtocol =(bool)set[0].ETHModeSMD4;
+
+                                _viewmodel.SlaveAddressSMD4 = set[0].SlaveAddressSMD4.Value;
+                                _viewmodel.SelectedDevices[0].Smd4ComsSerialSlaveAddress = set[0].SlaveAddressSMD4.Value;
+
+                                _viewmodel.BaudRateSMD4 = set[0].BaudRateSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsSerialBaud = set[0].BaudRateSMD4.Value;
+
+                                _viewmodel.importing = false;
+                            }
+                        }
+                        else if (_viewmodel.SelectedDevices[0].Device.smdController != null)
+                        {
+                            var set = JsonConvert.DeserializeObject<System.Collections.Generic.List<settings>>(Data, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None, NullValueHandling = NullValueHandling.Ignore });
+
+                            foreach (var device in _viewmodel.SelectedDevices)
+                            {
+                                _viewmodel.DeviceName = set[0].DeviceName;
+                                _viewmodel.DeviceJoyStickMode = set[0].DeviceJoystickMode;
+
+                                _viewmodel.JoystickEnable = set[0].JoystickAutoSelect;
+                                _viewmodel.UseExternal = set[0].UseExternal;
+                                _viewmodel.RunCurrent = set[0].RunCurrent;
+                                _viewmodel.HoldCurrent = set[0].HoldCurrent;
+
+                                _viewmodel.AccelerationCurrent = set[0].AccelerationCurrent;
+                                _viewmodel.CurrentReductionDelay = set[0].CurrentReductionDelay;
+                                _viewmodel.PowerDownDelay = set[0].PowerDownDelay;
+                                _viewmodel.Freewheel = set[0].Freewheel;
+                                _viewmodel.TemperatureSensor = set[0].TemperatureSensor;
+                                _viewmodel.AccelerationTime = set[0].AccelerationTime;
+                                _viewmodel.DecelerationTime = set[0].DecelerationTime;
+                                _viewmodel.StartFrequency = set[0].StartFrequency;
+                                _viewmodel.Acceleration = set[0].Acceleration;
+                                _viewmodel.StepFrequency = set[0].StepFrequency;
+                                _viewmodel.Deceleration = set[0].Deceleration;
+                                _viewmodel.StopFrequency = set[0].StopFrequency;
+                                _viewmodel.WaitTime = set[0].WaitTime;
+                                _viewmodel.FullStepTransition = set[0].FullStepTransition;
+                                _viewmodel.FullToMicroTransition = set[0].FullToMicroTransition;
+                                _viewmodel.MicroStepResolution = set[0].MicroStepResolution;
+
+                                _viewmodel.GlobalLimits = set[0].GlobalLimits;
+
+                                _viewmodel.LimitPositive = set[0].LimitPositive;
+                                _viewmodel.LimitPositiveEnable = set[0].LimitPositiveEnable;
+                                _viewmodel.LimitPositivePolarity = set[0].LimitPositivePolarity;
+                                _viewmodel.PositiveTag = set[0].PositiveTag;
+
+                                _viewmodel.LimitNegative = set[0].LimitNegative;
+                                _viewmodel.LimitNegativeEnable = set[0].LimitnegativeEnable;
+                                _viewmodel.LimitNegativePolarity = set[0].LimitNegativePolarity;
+                                _viewmodel.NegativeTag = set[0].NegativeTag;
+                                _viewmodel.BakeTemp = set[0].Baketemp;
+
+                                _viewmodel.importing = true;
+
+                                _viewmodel.StepEdge = set[0].StepEdge;
+
+                                _viewmodel.importing = false;
+
+                                _viewmodel.StepInterpolation = set[0].StepInterpolation;
+
+                                _viewmodel.LimitStopMode = set[0].LimitStopMode;
+                            }
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        Controls.Mk_MessageBox.Show("Can't load this configuration file. It may be corrupted or of the wrong type.", Controls.Mk_MessageBox.MessageBoxIcons.Error, "");
+                    }
+                }
+                else
+                {
+                    Controls.Mk_MessageBox.Show("Please select a valid Json file.", Controls.Mk_MessageBox.MessageBoxIcons.Info, "");
+                }
+            }
+        }
+    }
+}

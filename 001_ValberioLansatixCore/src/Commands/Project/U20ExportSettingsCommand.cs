@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Valberio.Lansatix.Core.Commands.Project
+{
+    public class U20ExportSettingsCommand : BaseCommand
+    {
+    }
+}

@@ -1,0 +1,55 @@
+using Valberio.Lansatix.Core.ViewModels;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace Valberio.Lansatix.Core.Commands
+{
+    /// <summary>
+    /// Set run current to the minimum (currently 0%). SMD4 only.
+    /// </summary>
+    public class SetRunCurrentToMinCommand : BaseCommand
+    {
+        private readonly ObservableCollection<DeviceBaseClassViewModel> _devices;
+
+        private readonly DevicesViewModel _viewModel;
+
+        public SetRunCurrentToMinCommand(ObservableCollection<DeviceBaseClassViewModel> devices, DevicesViewModel viewModel)
+        {
+            _devices = devices;
+            _viewModel = viewModel;
+
+            _viewModel.PropertyChanged += _viewmodel_PropertyChanged;
+        }
+
+        private void _viewmodel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            OnCanExecuteChanged();
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            // if the device is connected
+            return _viewModel.StepMotors.Count > 0;
+        }
+
+        public override void Execute(object parameter)
+        {
+            // check if any device has been selected      
+            if (_devices.Count > 0)
+            {
+                foreach (DeviceBaseClassViewModel d in _devices)
+                {
+                    d.RunCurrent = 0;
+
+                    // send the trigger to update the form
+                    ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                }
+            }
+            else
+            {
+                // no selected devices display a message
+                Controls.Mk_MessageBox.Show(Controls.Mk_MessageBox.CannedMessages.SelectDeviceFirst);
+            }
+        }
+    }
+}

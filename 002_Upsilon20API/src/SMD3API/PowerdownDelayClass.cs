@@ -1,0 +1,79 @@
+using System;
+
+namespace SMD3API
+{
+    public class PowerdownDelayClass
+    {
+        protected string Mnemonic { get => "PDDEL"; }
+
+        public double EmulatedValueDefault { get => 10; }
+
+        private readonly SendReceiveCallback _SendReceive;
+        protected double MaximumValue { get => 5570; }
+        protected double MinimumValue { get => 0; }
+
+        public PowerdownDelayClass(
+
+            SendReceiveCallback sendReceive
+            )
+        {
+            _SendReceive = sendReceive;
+        }
+
+        /// <summary>
+        /// Gets the PowerDown delay value.
+        /// </summary>
+        /// <returns></returns>
+        /// <exception cref="System.IO.InvalidDataException"></exception>
+        /// <exception cref="System.ArgumentOutOfRangeException"></exception>
+        public double Read()
+        {
+            string[] reply = _SendReceive(Mnemonic, new string[0]);
+
+            if (reply[0].Contains("ERR"))
+            {
+                throw new System.IO.InvalidDataException(string.Join(",", reply));
+            }
+
+            double powerDownDelay = Convert.ToDouble(reply[0], System.Globalization.CultureInfo.InvariantCulture);
+
+            if (powerDownDelay > MaximumValue || powerDownDelay < MinimumValue)
+            {
+                throw new ArgumentOutOfRangeException(string.Join(",", reply));
+            }
+
+            return powerDownDelay;
+        }
+
+        /// <summary>
+        /// Sets the PowerDown delay value.
+        /// </summary>
+        /// <param name="value"></param>
+        /// <exception cref="System.IO.InvalidDataException"></exception>
+        /// <exception cref="System.ArgumentOutOfRangeException"></exception>
+        public void Write(double value)
+        {
+            if (value > MaximumValue || value < MinimumValue)
+            {
+                throw new ArgumentOutOfRangeException();
+            }
+
+            string[] reply = _SendReceive(Mnemonic, new[] { value.ToString(System.Globalization.CultureInfo.InvariantCulture) });
+
+            //if the count is zero then we are in dummy mode and do not need it ot be true.
+            if (reply.Length != 0)
+            {
+                if (reply[0].Contains("ERR"))
+                {
+                    throw new System.IO.InvalidDataException(string.Join(",", reply));
+                } 
+                if (Convert.ToDouble(reply[0], System.Globalization.CultureInfo.InvariantCulture) != value)
+                {
+                    throw new DataMissmatchException();
+                }
+            }
+        }
+
+        public delegate string[] SendReceiveCallback(string mnemonic, string[] arguments);
+    }
+}

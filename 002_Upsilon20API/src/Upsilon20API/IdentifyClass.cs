@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+
+namespace Upsilon20API
+{
+    public class IdentifyClass : BaseParameterClass
+    {
+        public IdentifyClass(SendReceiveCallback sendReceive, ReadModbusCallback readModbusCallback,
+            WriteModbusCallback writeModbusCallback)
+        {
+            base._SendReceive = sendReceive;
+            base._ReadModbusCallback = readModbusCallback;
+            base._WriteModbusCallback = writeModbusCallback;
+        }
+
+        //per documentation, Identify is a non-volatile feature. So, we can set
+        //both the EPROM and RAM with both protocols
+        protected string Mnemonic => "IDENT";
+        public bool EmulatedValueDefault => false;
+        public int CoilDataAddress => 8;
+
+        public int RegisterCount => 1;
+
+        public override object ReadTextProtocol()
+        {
+            bool identifyValue;
+            var response = base._SendReceive(Mnemonic);
+
+            if (response[0].Contains("ERR"))
+            {
+                throw new InvalidDataException(string.Join(",", response));
+            }
+
+            identifyValue = Convert.ToBoolean(Convert.ToInt32(response[0]));
+
+            return identifyValue;
+        }
+
+        public override object ReadModbusProtocol()
+        {
+            try
+            {
+                return Convert.ToBoolean(base._ReadModbusCallback(CoilDataAddress, ModbusTables.FC01, RegisterCount)[0]);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public override void WriteTextProtocol(object value)
+        {
+            var replies = base._SendReceive(Mnemonic, Convert.ToDouble(value).ToString());
+
+            if (replies.Length != 0)
+            {
+                if (replies[0].Contains("ERR"))
+                {
+                    throw new InvalidDataException(string.Join(",", replies));
+                }
+            }
+        }
+
+        public override void WriteModbusProtocol(object value)
+        {
+            int[] data = new int[1];
+
+            data[0] = Convert.ToInt32(value);
+            base._WriteModbusCallback(CoilDataAddress, ModbusTables.FC05, data);//fc05 since it's coil
+        }
+    }
+}

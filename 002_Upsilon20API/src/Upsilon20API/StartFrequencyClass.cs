@@ -1,0 +1,69 @@
+using System;
+using System.Globalization;
+using System.IO;
+
+using UPSILON20;
+
+namespace Upsilon20API
+{
+    public class StartFrequencyClass : BaseParameterClass
+    {
+        public StartFrequencyClass(SendReceiveCallback sendReceive, ReadModbusCallback readModbusCallback, WriteModbusCallback writeModbusCallback)
+        {
+            this._SendReceive = sendReceive;
+            this._ReadModbusCallback = readModbusCallback;
+            this._WriteModbusCallback = writeModbusCallback;
+        }
+
+        protected string Mnemonic { get { return "VSTART"; } }
+        public double EmulatedValueDefault { get { return 0; } }
+
+        protected double MaximumValue { get { return (double)15000; } }
+        protected double MinimumValue { get { return (double)0; } }
+        private DualValues startFrequencyValues;
+
+        public int HoldingDataAddress { get { return 21; } }
+        public int InputDataAddress { get { return 16; } }
+        public int RegisterCount { get { return 2; } }
+
+        public override object ReadTextProtocol()
+        {
+            string[] rx;
+            rx = _SendReceive(Mnemonic);
+            if (rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
+            this.startFrequencyValues.User = double.Parse(rx[0]);
+            this.startFrequencyValues.Real = double.Parse(rx[1]);
+            if (this.startFrequencyValues.User > MaximumValue || this.startFrequencyValues.User < MinimumValue) throw new ArgumentOutOfRangeException();
+            return startFrequencyValues;
+        }
+
+        public override object ReadModbusProtocol()
+        {
+            try
+            {
+                startFrequencyValues.User = EasyModbus.ModbusClient.ConvertRegistersToFloat(this._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount));
+                startFrequencyValues.Real = EasyModbus.ModbusClient.ConvertRegistersToFloat(this._ReadModbusCallback(InputDataAddress, ModbusTables.FC04, RegisterCount));
+                if (this.startFrequencyValues.User > MaximumValue || this.startFrequencyValues.User < MinimumValue) throw new ArgumentOutOfRangeException();
+                return startFrequencyValues;
+            }
+            catch (System.Exception)
+            {
+                throw;
+            }
+        }
+
+        public override void WriteTextProtocol(object value)
+        {
+            double valueDouble = (double)value;
+
+            string[] rx = _SendReceive(Mnemonic, valueDouble.ToString(CultureInfo.InvariantCulture));
+            if (rx.Length != 0 && rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
+        }
+
+        public override void WriteModbusProtocol(object value)
+        {
+            float float32value = (float)value;
+            this._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(float32value));
+        }
+    }
+}

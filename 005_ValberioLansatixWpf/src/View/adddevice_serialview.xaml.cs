@@ -1,0 +1,41 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Valberio.Lansatix.Wpf.View
+{
+    /// <summary>
+    /// AddDeviceSerialView.xaml klasörünün kod öğesi
+    /// </summary>
+    public partial class AddDevice_SerialView : Window
+    {
+        /// <summary>
+        /// AddDeviceSerialView sınıfının yeni bir örneğini başlatır.
+        /// </summary>
+        public AddDevice_SerialView()
+        {
+            InitializeComponent();
+        }
+        #region Events
+        /// <summary>
+        /// Pencereyi kapatır
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+        /// <summary>
+        /// Pencere etkinliğini kaybedince en üstte tutar ve yeniden etkinleştirir
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Window_Deactivated(object sender, EventArgs e)
+        {
+            this.Topmost = true;
+            this.Activate();
+        }
+        #endregion
+    }
+}
