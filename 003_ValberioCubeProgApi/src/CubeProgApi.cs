@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 
 
-namespace Valberio.CubeProgApi
+namespace Valberio.CubeProgApi_1
 {
     public delegate void p_initProgressBar();
     public delegate void p_logMessage(int mmsgType, [MarshalAs(UnmanagedType.LPTStr)] string str);

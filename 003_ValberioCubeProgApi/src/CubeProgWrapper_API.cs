@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 
-namespace Valberio.CubeProgApi
+namespace Valberio.CubeProgApi_1
 {
     public class CubeProgWrapper_API
     {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using UPSILON20;
 using EasyModbus;
 
 namespace SMD3API

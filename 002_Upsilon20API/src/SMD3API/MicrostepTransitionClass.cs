@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using SMD3;
+using static SMD3API.SMD3;
 
 namespace SMD3API
 {

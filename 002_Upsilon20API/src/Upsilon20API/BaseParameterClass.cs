@@ -10,7 +10,7 @@ namespace Upsilon20API
 {
     public abstract class BaseParameterClass
     {
-        public delegate string[] SendReceiveCallback(string mnemonic, string[] arguments);
+        public delegate string[] SendReceiveCallback(string mnemonic, params string[] arguments);
         public delegate int[] ReadModbusCallback(int DataAddress, ModbusTables table, int RegisterCount);
         public delegate string[] WriteModbusCallback(int DataAddress, ModbusTables table, int[] data);
         public SendReceiveCallback _SendReceive;

@@ -43,7 +43,7 @@ namespace Upsilon20API
                         if (protocol == SMD3API.Protocol.Text)
                         {
                         }
-                        else if (protocol == SMD3API.Protocol.Modbus)
+                        else if (protocol == SMD3API.Protocol.MODBUS)
                         {
                         }
                         break;
@@ -56,7 +56,7 @@ namespace Upsilon20API
                         if (protocol == SMD3API.Protocol.Text)
                         {
                         }
-                        else if (protocol == SMD3API.Protocol.Modbus)
+                        else if (protocol == SMD3API.Protocol.MODBUS)
                         {
                         }
                         break;

@@ -45,5 +45,18 @@ namespace Upsilon20API
 
             return _value;
         }
+
+        public override void WriteTextProtocol(object value)
+        {
+            string[] retVal = _SendReceive(Mnemonic, Convert.ToInt32(value).ToString());
+
+            if (retVal.Length > 0 && retVal[0].Contains("ERR"))
+                throw new InvalidDataException(String.Join(",", retVal));
+        }
+
+        public override void WriteModbusProtocol(object value)
+        {
+            _WriteModbusCallback(CoilDataAddress, ModbusTables.FC05, new[] { Convert.ToInt32(value) });
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Upsilon20API
 
         public string EmulatedValueDefault { get { return "+"; } }
         public string EmulatedValue { get; set; }
-        public int DataAccess { get { return 21; } }
+        public int DataAddress { get { return 21; } }
 
 
     }

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 
-using UPSILON20;
+using static Upsilon20API.UPSILON20;
 
 namespace Upsilon20API
 {
