@@ -260,6 +260,7 @@ namespace Valberio.CubeProgApi_1
                 || (msgType == (int)CubeProgApi.MSGTYPE.Verbosity_3 && verbosityLevel == cubeProgrammerVerbosityLevel.CUBEPROGRAMMER_VER_LEVEL_DEBUG))
             {
                 Console.WriteLine(str);
+                OnNewLogMessage?.Invoke((CubeProgApi.MSGTYPE)msgType, str);
             }
         }
         static void LoadBarCallback(int x, int n)
