@@ -457,7 +457,9 @@ namespace SMD3API
             RemoteMode = 0x10,
 
             Ig1Selected = 0x00,
-            Ig2Selected = 0x40
+            Ig2Selected = 0x40,
+            // names the core uses for the same bits
+            IonGaugeOneSelect = Ig1Selected, IonGaugeTwoSelect = Ig2Selected
         }
 
         [Flags]
@@ -481,7 +483,9 @@ namespace SMD3API
         {
             Ion = 'I',
             Pirani = 'P',
-            Active = 'M'
+            Active = 'M',
+            // names the core uses for the same types
+            IonGauge = Ion, PiraniGauge = Pirani, CombinedGauge = Active
         }
 
         public enum Gauge
@@ -490,7 +494,9 @@ namespace SMD3API
             Pirani1 = '2',
             Pirani2 = '3',
             ActiveGauge = '4',
-            Ig2 = '5'
+            Ig2 = '5',
+            // names the core uses for the same gauges
+            IonGauge = Ig1, IonGauge2 = Ig2, PiraniOne = Pirani1, PiraniTwo = Pirani2, WideRangeGauge = ActiveGauge
         }
 
         [Flags]
@@ -500,7 +506,9 @@ namespace SMD3API
             ControllingBakout = 0x04,
             Degassing = 0x08,
             Filament2 = 0x20,
-            IgDisconnected = 0x80
+            IgDisconnected = 0x80,
+            // names the core uses for the same bits
+            ControllingBakeout = ControllingBakout, SecondaryFilamentInUse = Filament2, NotConnected = IgDisconnected
         }
 
         [Flags]
@@ -512,7 +520,9 @@ namespace SMD3API
             OverPressure = 0x8,
             InterlockedOrWaitingAutostart = 0x10,
             ExternalInterlock = 0x20,
-            FilamentOrLeads = 0x80
+            FilamentOrLeads = 0x80,
+            // names the core uses for the same bits
+            EmissionLeadsError = FilamentOrLeads, PiraniInterlock = InterlockedOrWaitingAutostart
         }
 
         public enum Units

@@ -15,7 +15,10 @@ namespace SMD3API
             IdentModeActive = 0x10,
             MotorStandby = 0x40,
             BakeActive = 0x80,
-            TargetVelocityReached = 0x100
+            TargetVelocityReached = 0x100,
+            // names the core uses for the same bits
+            Jscon = JoystickConnected, Exten = ExternalEnable, Ident = IdentModeActive,
+            Standby = MotorStandby, Bake = BakeActive, AtSpeed = TargetVelocityReached
         }
 
         [Flags]
@@ -28,7 +31,10 @@ namespace SMD3API
             MotorShort = 0x8,
             ExternalInhibit = 0x10,
             EmergencyStop = 0x20,
-            ConfigurationError = 0x40
+            ConfigurationError = 0x40,
+            // names the core uses for the same bits
+            Tshort = TemperatureSensorShorted, Topen = TemperatureSensorOpen, Tovr = MotorOverTemperature,
+            ExternalDisable = ExternalInhibit, ConfigError = ConfigurationError
         }
 
         public ResponseFlags.Errors Error
