@@ -75,13 +75,7 @@ namespace Valberio.Lansatix.Core.Commands
                         case CandidatesViewModel.ControllerType.SMD3:
                             switch (dv.Smd3Mode)
                             {
-                                case SMD3API.Mode.Encoder:
-                                    break;
-
-                                case SMD3API.Mode.BLDC:
-                                    break;
-
-                                case SMD3API.Mode.Stepper:
+                                case SMD3API.Mode.Remote:
                                     if (dv.Device.smdController.PortIsOpen)
                                     {
                                         dv.IsRunning = true;

@@ -121,9 +121,7 @@ namespace Valberio.Lansatix.Core.Commands
                 case CandidatesViewModel.ControllerType.SMD3:
                     switch (_device.Smd3Mode)
                     {
-                        case SMD3API.Mode.Accumulator:
-                            break;
-                        case SMD3API.Mode.Step:
+                        case SMD3API.Mode.Remote:
                             // make sure the device is open ...
                             if (_device.Device.smdController.PortIsOpen)
                             {
@@ -177,7 +175,7 @@ namespace Valberio.Lansatix.Core.Commands
                             }
                             break;
 
-                        case SMD3API.Mode.MotionControlSubfunction:
+                        case SMD3API.Mode.Bake:
                             _device.smdService.Enqueue(() =>
                             {
                                 _device.Device.smdController.StartBake();

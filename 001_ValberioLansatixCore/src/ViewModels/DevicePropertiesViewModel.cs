@@ -9,7 +9,6 @@
  * other, and Linking mirrors acceleration and start speed onto deceleration and stop speed.
  */
 using Valberio.Lansatix.Core.Controls;
-using Valberio.Lansatix.Core.Model;
 using SMD3API;
 using System;
 using System.Collections.Generic;
@@ -724,9 +723,8 @@ namespace Valberio.Lansatix.Core.ViewModels
             }
         }
         /// <summary>
-        /// SMD3 counterpart with the same per-device standby check. Normal, Joystick and
-        /// StepDirection reset the edge to FallAndRise and disable the tab control. TriggeredSingle
-        /// selects option 0 with tab items disabled. Bake disables the tab control and selects
+        /// SMD3 counterpart with the same per-device standby check. Joystick and StepDir reset
+        /// the edge to Both and disable the tab control. StepDirTrigg selects option 0 with tab items disabled. Bake disables the tab control and selects
         /// option 0. Any other mode enables both the tab control and its items.
         /// </summary>
         [DisplayName("Operation mode")]
@@ -741,12 +739,12 @@ namespace Valberio.Lansatix.Core.ViewModels
                     if (dev.StandbyStatusFlag)
                     {
                         dev.Smd3Mode = value.Value;
-                        if (value == Mode.Normal || value == Mode.Joystick || value == Mode.StepDirection)
+                        if (value == Mode.Joystick || value == Mode.StepDir)
                         {
-                            dev.StepEdge = Edge.FallAndRise;
+                            dev.StepEdge = Edge.Both;
                             dev.TabControlEnabled = false;
                         }
-                        else if (value == Mode.TriggeredSingle)
+                        else if (value == Mode.StepDirTrigg)
                         {
                             dev.SelectedOption = 0;
                             dev.TabControlEnabled = true;
@@ -1152,13 +1150,9 @@ namespace Valberio.Lansatix.Core.ViewModels
                                 value = 0;
                             double fmax = 0;
                             var temp = dev.MicroStepResolution;
-                            // At full step the ceiling is 15000. Otherwise it is 262142 × 0.71525
-                            // divided by the integer value of the Res member, so each resolution
-                            // gets its own ceiling.
-                            if (temp == Res.SmdResFull)
-                                fmax = _maxDefaultFrequency;
-                            else
-                                fmax = 262142d * (0.71525 / (int)temp);
+                            // The ceiling is 262142 × 0.71525 divided by the integer value of the
+                            // Res member, so each resolution gets its own ceiling.
+                            fmax = 262142d * (0.71525 / (int)temp);
                             if (value > fmax)
                                 value = fmax;
                         }
@@ -1370,10 +1364,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                                 value = 0;
                             double fmax = 0;
                             var temp = dev.MicroStepResolution;
-                            if (temp == Res.SmdResFull)
-                                fmax = _maxDefaultFrequency;
-                            else
-                                fmax = 262142d * (0.71525 / (int)temp);
+                            fmax = 262142d * (0.71525 / (int)temp);
                             if (value > fmax)
                                 value = fmax;
                         }

@@ -408,10 +408,10 @@ namespace Valberio.Lansatix.Core.ViewModels
                 BakeRunning = statusReport.Gauges.Any(x => x.Status.HasFlag(GaugeStatus.ControllingBakeout));
                 SelectedIg = statusReport.Status.HasFlag(NGC3.States.IonGaugeTwoSelect) ? 1 : 0;
 
-                RelayA = statusReport.Relays.HasFlag(Relays.Relay1);
-                RelayB = statusReport.Relays.HasFlag(Relays.Relay2);
-                RelayC = statusReport.Relays.HasFlag(Relays.Relay3);
-                RelayD = statusReport.Relays.HasFlag(Relays.Relay4);
+                RelayA = statusReport.Relays.HasFlag(Relays.A);
+                RelayB = statusReport.Relays.HasFlag(Relays.B);
+                RelayC = statusReport.Relays.HasFlag(Relays.C);
+                RelayD = statusReport.Relays.HasFlag(Relays.D);
 
                 if (SelectedIg == 0)
                 {

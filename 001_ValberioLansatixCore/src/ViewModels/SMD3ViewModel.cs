@@ -47,11 +47,11 @@ namespace Valberio.Lansatix.Core.ViewModels
         string temperature;
         double firmwareVersion;
         bool firstTime = true;
-        SMD3API.Mode deviceMode = SMD3API.Mode.Position;
+        SMD3API.Mode deviceMode = SMD3API.Mode.Remote;
         SMD3API.Jsmode deviceJoyStickMode;
         bool joystickAutoSelect;
         bool useExternal;
-        SMD3API.Res microStepResolution = SMD3API.Res.Quarter;
+        SMD3API.Res microStepResolution = SMD3API.Res.MicroStep_8;
         double runCurrent;
         double holdCurrent;
         double accelerationCurrent;

@@ -48,7 +48,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices
             }
             else if (_device.Device.smdController != null)
             {
-                if (_device.Smd3Mode == SMD3API.Mode.MoveRelativeAsyncMode)
+                if (_device.Smd3Mode == SMD3API.Mode.Remote)
                 {
                     _device.StartEnabled = false;
                     _device.StopEnabled = true;

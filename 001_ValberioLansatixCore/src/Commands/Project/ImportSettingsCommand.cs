@@ -53,7 +53,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.LimitPositiveEnable = set[0].LimitPositiveEnable;
                                 _viewmodel.SelectedDevices[0].LimitPositiveEnable = (bool)set[0].LimitPositiveEnable;
                                 _viewmodel.LimitPositivePolaritySMD4 = set[0].LimitPositivePolaritySMD4;
-                                _viewmodel.SelectedDevices[0].LimitPositivePolaritySMD4 = (bool)set[0].LimitPositivePolaritySMD4;
+                                _viewmodel.SelectedDevices[0].LimitPositivePolaritySMD4 = (Equipment.SMD4Api.SignalPolarity)set[0].LimitPositivePolaritySMD4;
                                 _viewmodel.PositiveTag = set[0].PositiveTag;
                                 _viewmodel.SelectedDevices[0].PositiveTag = set[0].PositiveTag;
 
@@ -62,26 +62,26 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.LimitNegativeEnable = set[0].LimitnegativeEnable;
                                 _viewmodel.SelectedDevices[0].LimitNegativeEnable = (bool)set[0].LimitnegativeEnable;
                                 _viewmodel.LimitNegativePolaritySMD4 = set[0].LimitNegativePolaritySMD4;
-                                _viewmodel.SelectedDevices[0].LimitNegativePolaritySMD4 = (bool)set[0].LimitNegativePolaritySMD4;
+                                _viewmodel.SelectedDevices[0].LimitNegativePolaritySMD4 = (Equipment.SMD4Api.SignalPolarity)set[0].LimitNegativePolaritySMD4;
                                 _viewmodel.NegativeTag = set[0].NegativeTag;
                                 _viewmodel.SelectedDevices[0].NegativeTag = set[0].NegativeTag;
                                 _viewmodel.BakeTemp = set[0].Baketemp;
-                                _viewmodel.SelectedDevices[0].BakeTemp = (bool)set[0].Baketemp;
+                                _viewmodel.SelectedDevices[0].BakeTemp = (int)set[0].Baketemp;
 
                                 _viewmodel.StepInterpolationSMD4 = set[0].StepInterpolationSMD4;
                                 _viewmodel.SelectedDevices[0].StepInterpolationSMD4 = (bool)set[0].StepInterpolationSMD4;
 
                                 _viewmodel.StepEdgeSMD4 = set[0].StepEdgeSMD4;
-                                _viewmodel.SelectedDevices[0].StepEdgeSMD4 = (bool)set[0].StepEdgeSMD4;
+                                _viewmodel.SelectedDevices[0].StepEdgeSMD4 = (Equipment.SMD4Api.StepDirectionEdge)set[0].StepEdgeSMD4;
 
                                 _viewmodel.BoostEnableSMD4 = set[0].BoostEnableSMD4;
                                 _viewmodel.SelectedDevices[0].BoostEnableSMD4 = (bool)set[0].BoostEnableSMD4;
 
                                 _viewmodel.RSModeSMD4 = set[0].RSModeSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsSerialRsMode = (bool)set[0].RSModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsSerialRsMode = (Equipment.SMD4Api.SerialMode)set[0].RSModeSMD4;
 
                                 _viewmodel.LimitStopModeSMD4 = set[0].LimitStopModeSMD4;
-                                _viewmodel.SelectedDevices[0].LimitStopModeSMD4 = (bool)set[0].LimitStopModeSMD4;
+                                _viewmodel.SelectedDevices[0].LimitStopModeSMD4 = (Equipment.SMD4Api.LimitStopMode)set[0].LimitStopModeSMD4;
 
                                 _viewmodel.DeviceModeSMD4 = set[0].DeviceModeSMD4.Value;
 
@@ -110,10 +110,10 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.SelectedDevices[0].PowerDownDelay = (double)set[0].PowerDownDelay;
 
                                 _viewmodel.FreewheelSMD4 = set[0].FreewheelSMD4;
-                                _viewmodel.SelectedDevices[0].FreewheelSMD4 = (bool)set[0].FreewheelSMD4;
+                                _viewmodel.SelectedDevices[0].FreewheelSMD4 = (Equipment.SMD4Api.Freewheel)set[0].FreewheelSMD4;
 
                                 _viewmodel.TemperatureSensorSMD4 = set[0].TemperatureSensorSMD4;
-                                _viewmodel.SelectedDevices[0].TemperatureSensorSMD4 = (bool)set[0].TemperatureSensorSMD4;
+                                _viewmodel.SelectedDevices[0].TemperatureSensorSMD4 = (Equipment.SMD4Api.TemperatureSensorType)set[0].TemperatureSensorSMD4;
 
                                 _viewmodel.AccelerationTime = set[0].AccelerationTime;
                                 _viewmodel.SelectedDevices[0].AccelerationTime = (double)set[0].AccelerationTime;
@@ -146,16 +146,16 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.SelectedDevices[0].FullToMicroTransition = (double)set[0].FullToMicroTransition;
 
                                 _viewmodel.MicroStepResolutionSMD4 = set[0].MicroStepResolutionSMD4;
-                                _viewmodel.SelectedDevices[0].MicroStepResolutionSMD4 = (bool)set[0].MicroStepResolutionSMD4;
+                                _viewmodel.SelectedDevices[0].MicroStepResolutionSMD4 = (Equipment.SMD4Api.MicrostepResolution)set[0].MicroStepResolutionSMD4;
 
                                 _viewmodel.USBModeSMD4 = set[0].USBModeSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsUsbProtocol = (bool)set[0].USBModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsUsbProtocol = (Equipment.SMD4Api.ComsProtocol)set[0].USBModeSMD4;
                                 _viewmodel.SERModeSMD4 = set[0].SERModeSMD4;
 
-                                _viewmodel.SelectedDevices[0].Smd4ComsSerialProtocol = (bool)set[0].SERModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsSerialProtocol = (Equipment.SMD4Api.ComsProtocol)set[0].SERModeSMD4;
 
                                 _viewmodel.ETHModeSMD4 = set[0].ETHModeSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsNetProtocol =(bool)set[0].ETHModeSMD4;
+                                _viewmodel.SelectedDevices[0].Smd4ComsNetProtocol =(Equipment.SMD4Api.ComsProtocol)set[0].ETHModeSMD4;
 
                                 _viewmodel.SlaveAddressSMD4 = set[0].SlaveAddressSMD4.Value;
                                 _viewmodel.SelectedDevices[0].Smd4ComsSerialSlaveAddress = set[0].SlaveAddressSMD4.Value;

@@ -46,7 +46,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                         }
                         else
                         {
-                            var returnedValue = _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.sendReceiveWait(command[0].ToString(), value);
+                            var returnedValue = _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.sendReceiveWait(command[0].ToString(), new[] { value });
 
                             if (returnedValue != null)
                             {
@@ -64,7 +64,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                 {
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller._serialPort.DiscardInBuffer();
 
-                    var returnedValue = _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.sendReceiveWait(command, "");
+                    var returnedValue = _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.sendReceiveWait(command, new string[0]);
 
                     _viewmodel.WriteOutput("");
 
