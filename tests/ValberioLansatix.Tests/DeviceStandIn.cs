@@ -18,12 +18,22 @@ namespace ValberioLansatix.Tests
 
         static DeviceStandIn() => Devices.PtySerial.Allow();
 
-        public DeviceStandIn(string type)
+        /// <param name="tcp">listen on <see cref="TcpPort"/> of 127.0.0.1 instead of a pty</param>
+        public DeviceStandIn(string type, bool tcp = false)
         {
             Port = $"COM{Process.GetCurrentProcess().Id}{Interlocked.Increment(ref count):D2}";
             deviceEnd = Port + "-device";
-            socat = Start("socat", $"pty,raw,echo=0,link={Port} pty,raw,echo=0,link={deviceEnd}");
-            for (int i = 0; i < 100 && !(File.Exists(Port) && File.Exists(deviceEnd)); i++)
+            if (tcp)
+            {
+                var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                free.Start();
+                TcpPort = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                deviceEnd = "tcp:" + TcpPort;
+            }
+            else
+                socat = Start("socat", $"pty,raw,echo=0,link={Port} pty,raw,echo=0,link={deviceEnd}");
+            for (int i = 0; i < 100 && !tcp && !(File.Exists(Port) && File.Exists(deviceEnd)); i++)
                 Thread.Sleep(50);
             device = Start("mono", $"\"{typeof(Devices.Device).Assembly.Location}\" {type} {deviceEnd}");
             var ready = device.StandardOutput.ReadLineAsync();
@@ -35,6 +45,8 @@ namespace ValberioLansatix.Tests
         }
 
         public string Port { get; }
+
+        public int TcpPort { get; }
 
         public string PortPath => Path.GetFullPath(Port);
 

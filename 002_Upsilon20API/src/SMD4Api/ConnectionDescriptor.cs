@@ -25,10 +25,5 @@ namespace Valberio.Equipment.SMD4Api
         /// TCP port of the device; SMD4.DefaultTcpPort when not set.
         /// </summary>
         public ushort? TcpPortNumber { get; set; }
-
-        public override string ToString()
-        {
-            return SMD4.IsSocketInterface(Interface) ? $"{IpAddress}:{TcpPortNumber ?? SMD4.DefaultTcpPort}" : (PortName ?? Interface.ToString());
-        }
     }
 }
