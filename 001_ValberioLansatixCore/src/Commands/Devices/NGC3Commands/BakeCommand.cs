@@ -38,7 +38,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.NGC3Commands
             }
             else
             {
-                Mk_MessageBox.Show("Device must be in bake mode to use this function.", Mk_MessageBox.MessageBoxIcons.Info, "");
+                Mk_MessageBox.Show(Mk_MessageBox.CannedMessages.DeviceNeedsToBeInRemoteMode);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.NGC3Commands
                 {
                     item.smdService.Enqueue(() =>
                     {
-                        item.Device.ngc3controller.StartIg(item.PreSelectedIg, false);
+                        item.Device.ngc3controller.StartIg(item.PreSelectedIg, true);
 
                         Thread.Sleep(100);
                     });

@@ -68,7 +68,10 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
 
                     _viewmodel.WriteOutput("");
 
-                    _viewmodel.WriteOutput(returnedValue.ToString());
+                    if (returnedValue != null)
+                    {
+                        _viewmodel.WriteOutput(returnedValue.ToString());
+                    }
 
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().ConnectionTimer.Start();
                 });

@@ -33,6 +33,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
             _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(() =>
                 {
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Execute();
+                    _viewmodel.synchronizationContext.Post(o => _viewmodel.killed = true, _viewmodel);
                 });
             }
         }

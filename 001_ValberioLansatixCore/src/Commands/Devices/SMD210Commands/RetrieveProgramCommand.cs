@@ -42,6 +42,10 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                     _viewmodel.SMD210Code.Clear();
                     RetrieveProgram();
                 }
+                else
+                {
+                    _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().ConnectionTimer.Start();
+                }
             }
             else
             {

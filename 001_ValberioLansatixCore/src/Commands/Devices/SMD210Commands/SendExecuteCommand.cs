@@ -54,6 +54,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                 _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate
                 {
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Execute();
+                    _viewmodel.synchronizationContext.Post(o => _viewmodel.killed = true, _viewmodel);
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().ConnectionTimer.Start();
                 });
             }

@@ -1,4 +1,5 @@
 using Valberio.Lansatix.Core.Controls;
+using Valberio.Lansatix.Core.Data;
 using Valberio.Lansatix.Core.ViewModels;
 using System.ComponentModel;
 using System.Linq;
@@ -35,7 +36,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Programming();
                 });
 
-                foreach (var line in _viewmodel.SMD210Code)
+                foreach (var line in _viewmodel.SMD210Code.Where(l => l.Instruction != SMD210CodeLine.Instructions.Comment))
                 {
                     _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate
                     {
@@ -43,9 +44,11 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                     });
                 }
 
-                _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate { _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Programming(); });
-
-                Mk_MessageBox.Show("Program sent successfully.", Mk_MessageBox.MessageBoxIcons.Info);
+                _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(delegate
+                {
+                    _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().Device.smd210Controller.Programming();
+                    _viewmodel.synchronizationContext.Post(o => Mk_MessageBox.Show("Program sent successfully.", Mk_MessageBox.MessageBoxIcons.Info), _viewmodel);
+                });
             }
         }
     }
