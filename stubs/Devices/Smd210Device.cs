@@ -1,7 +1,8 @@
 // Stand-in for the SMD210 stepper-motor drive (not the device): answers the text protocol that 002's
 // SMD210API.SMD210 speaks (9600 7O2, CR; mnemonic and arguments with no separator; raw reply lines) from its
 // state. Moves end at once and are answered "Y"; "V<n>" reads a value; "P" starts and ends the entry of a
-// program, whose lines, like "P" and "B<n>", get no answer; "Q" lists the program, "E" runs it.
+// program, whose lines, like "P" and "B<n>", get no answer; "Q" lists the program line by line as it was
+// entered and ends with "Y", "E" runs it.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO.Ports;
@@ -40,7 +41,7 @@ namespace Devices
                 case "V3": return new[] { "+25" };
                 case "V4": return new[] { "2.10" };
                 case "V5": return new[] { "Y", "0" };
-                case "Q": return program.Select((l, i) => (i + 1) + " " + l).ToArray();
+                case "Q": return program.Concat(new[] { "Y" }).ToArray();
                 case "E": program.ForEach(l => Run(l)); return new[] { "Y" };
             }
             return Run(line) ? new[] { "Y" } : new string[0];

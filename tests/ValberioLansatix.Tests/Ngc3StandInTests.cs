@@ -37,6 +37,33 @@ namespace ValberioLansatix.Tests
             }
         }
 
+        // What NGC3ViewModel reads from a report: each gauge's type and pressure, the bake temperature; IG1 on at 0.5 and off.
+        [Fact]
+        public void ReportsGaugeTypesPressuresAndBakeTemperature()
+        {
+            using (var device = new DeviceStandIn("ngc3"))
+            {
+                var ngc3 = new NGC3();
+                Assert.True(ngc3.Connect(device.Port + " TEXT"));
+                ngc3.SetRemote(true);
+                ngc3.StartIg(0, false);
+                ngc3.SetBake(true);
+                StatusReport report = ngc3.GetStatusReport();
+                Assert.Equal(new[] { GaugeType.Ion, GaugeType.Pirani, GaugeType.Pirani, GaugeType.Ion }, System.Array.ConvertAll(report.Gauges, g => g.Type));
+                Assert.Equal(new[] { 1e-9, 1e-3, 1e-3, 0 }, System.Array.ConvertAll(report.Gauges, g => g.Pressure));
+                Assert.Equal(States.RemoteMode, report.Status);
+                Assert.True(report.Gauges[0].Status.HasFlag(GaugeStatus.Operating | GaugeStatus.ControllingBakout));
+                Assert.Equal(150, report.BakeTemperature);
+
+                ngc3.SetBake(false);
+                ngc3.StopIg();
+                report = ngc3.GetStatusReport();
+                Assert.Equal(new[] { 0, 1e-3, 1e-3, 0 }, System.Array.ConvertAll(report.Gauges, g => g.Pressure));
+                Assert.Equal(25, report.BakeTemperature);
+                ngc3.Disconnect();
+            }
+        }
+
         [Fact]
         public void ConnectRefusesAnotherDevice()
         {
