@@ -34,51 +34,15 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
                     if (result == DialogResult.OK)
                     {
-                        DirectoryInfo tempDirectory = null;
-                        DirectoryInfo scriptsPath = null;
-                        string temp = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\temp";
                         string filename = Path.GetFileNameWithoutExtension(saveFile.FileName);
 
-                        Console.WriteLine(temp + " " + filename);
-
-                        if (!Directory.Exists(temp))
-                        {
-                            tempDirectory = Directory.CreateDirectory(temp);
-                        }
-                        else
-                        {
-                            Directory.Delete(temp, true);
-                            tempDirectory = Directory.CreateDirectory(temp);
-                        }
-
-                        _viewmodel.projectModel.Name = filename;
+                        _viewmodel.Name = filename;
                         _viewmodel.projectModel.SettingsName = filename + ".Json";
                         _viewmodel.projectModel.ZipPath = saveFile.FileName;
                         _viewmodel.RecentModels.Add(new RecentModel { Name = filename, RecentPath = _viewmodel.projectModel.ZipPath, LastEdited = DateTime.Now.ToString() });
 
-                        var projectData = SerializeData();
-                        File.WriteAllText(Path.GetFullPath(Path.Combine(tempDirectory.FullName, filename + ".Json")), projectData);
-
-                        scriptsPath = Directory.CreateDirectory(tempDirectory.FullName + @"\Scripts");
-
-                        foreach (ScriptViewModel script in _viewmodel.Svm.Scripts)
-                        {
-                            File.WriteAllText(Path.GetFullPath(Path.Combine(scriptsPath.FullName, script.Name + ".Js")), script.script.Content);
-                        }
-                        try
-                        {
-                            System.IO.Compression.ZipFile.CreateFromDirectory(temp, saveFile.FileName);
-                        }
-                        catch (Exception)
-                        {
-
-                            File.Delete(Path.Combine(temp, saveFile.FileName));
-                            System.IO.Compression.ZipFile.CreateFromDirectory(temp, saveFile.FileName);
-
-                        }
-
-                        tempDirectory.Delete(true);
-
+                        WriteProject(saveFile.FileName, SerializeData(), _viewmodel.Svm.Scripts);
+                        _viewmodel.Modified = false;
                     }
                     string rec = SerializeRecent();
                     File.WriteAllText(Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Valberio\Valberio Device Control\settings.Json"), rec);
@@ -102,6 +66,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
             foreach (var t in _viewmodel.Dvm.StepMotors)
             {
+                if (t is NGC3ViewModel || t is SMD210ViewModel) continue;
                 devices.Add(t.Device);
             }
 
@@ -130,13 +95,14 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 smd210s = smd210s
             });
 
-            var serializer = new JsonSerializer();
+            return SerializeData(savedata);
+        }
 
-            serializer.NullValueHandling = NullValueHandling.Ignore;
-            serializer.TypeNameHandling = TypeNameHandling.All;
-            serializer.Formatting = Formatting.None;
-            serializer.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
-
+        /// <summary>
+        /// The project file's JSON, one line, as Save and Save As both write it and LoadProjectCommand reads it.
+        /// </summary>
+        public static string SerializeData(List<data> savedata)
+        {
             var serializerSettings = new JsonSerializerSettings
             {
                 NullValueHandling = NullValueHandling.Ignore,
@@ -151,6 +117,52 @@ namespace Valberio.Lansatix.Core.Commands.Project
             Console.WriteLine(jsonData);
 
             return (jsonData);
+        }
+
+        /// <summary>
+        /// Writes the project file: a zip of "name.Json" (projectData) and "Scripts\name.js" with each script's edited text,
+        /// put together in the program's own temp folder, which is removed afterwards.
+        /// </summary>
+        public static void WriteProject(string fileName, string projectData, IEnumerable<ScriptViewModel> scripts)
+        {
+            DirectoryInfo tempDirectory = null;
+            DirectoryInfo scriptsPath = null;
+            string temp = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Valberio", "Valberio Device Control", "temp");
+            string filename = Path.GetFileNameWithoutExtension(fileName);
+
+            Console.WriteLine(temp + " " + filename);
+
+            if (!Directory.Exists(temp))
+            {
+                tempDirectory = Directory.CreateDirectory(temp);
+            }
+            else
+            {
+                Directory.Delete(temp, true);
+                tempDirectory = Directory.CreateDirectory(temp);
+            }
+
+            File.WriteAllText(Path.GetFullPath(Path.Combine(tempDirectory.FullName, filename + ".Json")), projectData);
+
+            scriptsPath = Directory.CreateDirectory(Path.Combine(tempDirectory.FullName, "Scripts"));
+
+            foreach (ScriptViewModel script in scripts)
+            {
+                File.WriteAllText(Path.GetFullPath(Path.Combine(scriptsPath.FullName, script.Name)), script.script.ModifiedContent);
+            }
+            try
+            {
+                System.IO.Compression.ZipFile.CreateFromDirectory(temp, fileName);
+            }
+            catch (Exception)
+            {
+
+                File.Delete(Path.Combine(temp, fileName));
+                System.IO.Compression.ZipFile.CreateFromDirectory(temp, fileName);
+
+            }
+
+            tempDirectory.Delete(true);
         }
 
         public string SerializeRecent()

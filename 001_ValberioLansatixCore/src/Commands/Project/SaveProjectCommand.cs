@@ -1,7 +1,9 @@
 using Valberio.Lansatix.Core.Converter;
 using Valberio.Lansatix.Core.Models;
 using Valberio.Lansatix.Core.ViewModels;
+using Valberio.Lansatix.Core.Controls;
 using Newtonsoft.Json;
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -19,6 +21,23 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
         public override void Execute(object parameter)
         {
+            if (string.IsNullOrEmpty(_viewmodel.projectModel.ZipPath))
+            {
+                _viewmodel.SaveAsProjectCommand.Execute(parameter);
+                return;
+            }
+
+            try
+            {
+                SaveAsProjectCommand.WriteProject(_viewmodel.projectModel.ZipPath, SerializeData(), _viewmodel.Svm.Scripts);
+                _viewmodel.RecentModels.Add(new RecentModel { Name = _viewmodel.Name, RecentPath = _viewmodel.projectModel.ZipPath, LastEdited = DateTime.Now.ToString() });
+                File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Valberio\Valberio Device Control\settings.Json"), SerializeRecent());
+                _viewmodel.Modified = false;
+            }
+            catch (Exception ex)
+            {
+                Mk_MessageBox.Show(ex.Message, Mk_MessageBox.MessageBoxIcons.Error, "");
+            }
         }
 
         public string SerializeData()
@@ -37,7 +56,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             {
                 foreach (var t in _viewmodel.Dvm.StepMotors)
                 {
-                    if (t.Order == orderCounter)
+                    if (t.Order == orderCounter && !(t is NGC3ViewModel || t is SMD210ViewModel))
                     {
                         devices.Add(t.Device);
                     }
@@ -90,27 +109,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 
             });
 
-
-            var serializer = new JsonSerializer();
-
-            serializer.NullValueHandling = NullValueHandling.Ignore;
-            serializer.TypeNameHandling = TypeNameHandling.All;
-            serializer.Formatting = Formatting.None;
-            serializer.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
-
-            var serializerSettings = new JsonSerializerSettings
-            {
-                NullValueHandling = NullValueHandling.Ignore,
-                TypeNameHandling = TypeNameHandling.All,
-                Formatting = Formatting.None,
-                ReferenceLoopHandling = ReferenceLoopHandling.Ignore
-            };
-
-            serializerSettings.Converters.Add(new IPAddressConverter());
-
-            var jsonData = JsonConvert.SerializeObject(savedata, Formatting.None, serializerSettings);
-
-            return (jsonData);
+            return SaveAsProjectCommand.SerializeData(savedata);
         }
 
         public string SerializeRecent()

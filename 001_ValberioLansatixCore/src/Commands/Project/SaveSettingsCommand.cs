@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Valberio.Equipment.SMD3API.Controller;
 using Valberio.Lansatix.Core.Models;
 using Valberio.Lansatix.Core.ViewModels;
 using Newtonsoft.Json;
@@ -22,7 +21,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
         {
             string serializedString = SerializeRecent();
 
-            var recentFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "settings.Json");
+            var recentFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Valberio\Valberio Device Control\settings.Json");
 
             File.WriteAllText(recentFilePath, serializedString);
 
