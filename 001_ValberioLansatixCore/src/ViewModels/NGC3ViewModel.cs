@@ -274,7 +274,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 {
                     Gauge.IonGauge =>
                         (string s) => IonGaugePressure = s,
-                    Gauge.IonGauge2 =>
+                    Gauge.IonGauge2 when statusReport.Status.HasFlag(NGC3.States.IonGaugeTwoSelect) =>
                         (string s) => IonGaugePressure = s, 
                     Gauge.PiraniOne =>
                         (string s) => PiraniOnePressure = s,
@@ -285,7 +285,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                     _ => null
                 };
 
-                setPressure(
+                setPressure?.Invoke(
                     gauge.Status.HasFlag(GaugeStatus.Operating)
                     ? gauge.Pressure.ToString("E2") : "Not operating"
                 );
