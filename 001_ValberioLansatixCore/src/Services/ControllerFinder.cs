@@ -1,7 +1,8 @@
 /*
  * Turns Windows device-change messages into events. A removal refreshes the snapshot of serial
  * port names and raises DeviceRemoved. An arrival raises DeviceAdded, or, when AutoAdd is on,
- * raises AutoAddDevice once for each port name missing from the snapshot.
+ * raises AutoAddDevice once for each port name missing from the snapshot; either way it then
+ * refreshes the snapshot.
  */
 using System;
 using System.Linq;
@@ -19,8 +20,7 @@ namespace Valberio.Lansatix.Core.Services
         public const int WmDevicechange = 0x0219;// device change event      
 
         /// <summary>
-        /// Holds the serial port names seen at construction or at the last removal; an arrival
-        /// never updates it.
+        /// Holds the serial port names seen at construction or at the last arrival or removal.
         /// </summary>
         private string[] allPorts;
         public bool AutoAdd = false;
@@ -61,13 +61,14 @@ namespace Valberio.Lansatix.Core.Services
 
         private void Usb_DeviceAdded()
         {
+            string[] ports = SerialPort.GetPortNames();
             if (!AutoAdd)
             {
                 DeviceAdded?.Invoke(this, new EventArgs());
             }
             else
             {
-                foreach (string p in SerialPort.GetPortNames())
+                foreach (string p in ports)
                 {
                     // A port counts as new only if it is absent from the snapshot. For example,
                     // with COM3 in allPorts and COM3 and COM5 now present, only COM5 is reported.
@@ -77,6 +78,7 @@ namespace Valberio.Lansatix.Core.Services
                     }
                 }
             }
+            allPorts = ports;
         }
 
         public delegate void MyEventHandler(string portname);

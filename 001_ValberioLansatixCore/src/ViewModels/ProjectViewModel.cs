@@ -60,6 +60,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             SaveAsProjectCommand = new SaveAsProjectCommand(this);
             SaveSettingsCommand = new SaveSettingsCommand(this);
             LoadProjectCommand = new LoadProjectCommand(this, ownedScriptStore, ownedDevicesStore);
+            AddDevicesViewModel = new AddDevicesViewModel(this);
 
             controllerFinder.AutoAddDevice += ControllerFinder_AutoAddDevice;
 
@@ -135,6 +136,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             }
         }
         public DevicesViewModel Dvm { get; set; }
+        public AddDevicesViewModel AddDevicesViewModel { get; }
         public ScriptsViewModel Svm { get; set; }
         public ScriptingViewModel scriptingViewModel { get; set; }
 
@@ -191,9 +193,10 @@ namespace Valberio.Lansatix.Core.ViewModels
             SMD4 smd4 = new SMD4();
             ConnectionDescriptor cd = new ConnectionDescriptor();
 
-            cd.Interface = ComsInterface.USB_VCP;
+            cd.Interface = ComsInterface.USB;
             cd.SlaveAddress = null;
             cd.Protocol = ComsProtocol.Text;
+            cd.PortName = portname;
 
             SerialPort serial = new SerialPort();
 
@@ -201,14 +204,14 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 serial.PortName = portname;
 
-                string devicename = ("COM" + portname[3]) + " Text";
+                string devicename = portname + " Text";
                 if (smd4.Connect(cd))
                 {
                     if (smd4.PortIsOpen)
                     {
                         try
                         {
-                            SMD4ViewModel SVM = new SMD4ViewModel(new SMD4Model(smd4) { ConnectionString = devicename }, Dvm, ownedDevicesStore, WorkspacesViewModel, CandidatesViewModel.ControllerType.SMD4);
+                            SMD4ViewModel SVM = new SMD4ViewModel(new SMD4Model(smd4) { ConnectionString = devicename, connectDes = smd4.ConDescriptor }, Dvm, ownedDevicesStore, WorkspacesViewModel, CandidatesViewModel.ControllerType.SMD4);
                             ownedDevicesStore.AddNewDevice(SVM, projectModel);
                         }
                         catch (Exception e)
@@ -231,7 +234,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 sc.PortName = portname;
 
-                string devicename = ("COM" + portname[3]) + " Text";
+                string devicename = portname + " Text";
                 if (SMD3.Connect(devicename))
                 {
                     if (SMD3.PortIsOpen)

@@ -51,7 +51,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices
                                     {
                                         if (item.Device.smd4Controller.Connect(item.Device.connectDes))
                                         {
-                                            if (item.Device.connectDes.Interface == ComsInterface.Ethernet)
+                                            if (item.Device.connectDes.Interface == ComsInterface.Tcp)
                                             {
                                                 item.Device.Connection = item.Device.connectDes.IpAddress.ToString();
                                             }

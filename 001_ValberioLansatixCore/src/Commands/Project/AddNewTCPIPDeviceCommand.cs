@@ -32,7 +32,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 var connectionDescriptor = new ConnectionDescriptor
                 {
                     Interface = ComsInterface.Tcp,
-                    Protocol = ComsProtocol.Modbus,
+                    Protocol = ComsProtocol.Text,
                     IpAddress = IPAddress.Parse(_viewmodel.IpAddress),
                     TcpPortNumber = (ushort?) _viewmodel.Port
                 };

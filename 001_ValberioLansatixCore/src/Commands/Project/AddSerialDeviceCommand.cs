@@ -35,7 +35,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     var smd4 = new ConnectionDescriptor()
                     {
                         Interface = ComsInterface.Serial_COMs,
-                        Protocol = ComsProtocol.Protocol_2
+                        Protocol = ComsProtocol.Text,
+                        PortName = _viewmodel.ComPort
 
                     };
                     if (ctl4.Connect(smd4))

@@ -34,7 +34,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     {
                         Interface = ComsInterface.USB,
                         SlaveAddress = null,
-                        Protocol = ComsProtocol.Protocol_2
+                        Protocol = ComsProtocol.Text
                     };
                     if (ctrl.Connect(Connectiondestcriptor))
                     {
