@@ -230,7 +230,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         /// <summary>
         /// EthernetConnected
         /// </summary>
-        public bool EthernetConnected => SelectedDevices.All(x => x.Device.smd4Controller != null) && ProjectViewModel.Dvm.StepMotorsSelected && SelectedDevices.All(x => x.Device.smd4Controller.ComInterface != Equipment.SMD4Api.ComsInterface.Linux) ? true : false;
+        public bool EthernetConnected => SelectedDevices.All(x => x.Device.smd4Controller != null) && ProjectViewModel.Dvm.StepMotorsSelected && SelectedDevices.All(x => x.Device.smd4Controller.ComInterface != Equipment.SMD4Api.ComsInterface.Tcp) ? true : false;
 
         /// <summary>
         /// Select yields one entry per selected device, so this collapses whenever two or more
@@ -2019,7 +2019,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 foreach (var dev in SelectedDevices)
                 {
-                    if (dev.Device.connectDes.Interface == Equipment.SMD4Api.ComsInterface.Serial)
+                    if (dev.Device.connectDes.Interface == Equipment.SMD4Api.ComsInterface.Serial_COMs)
                     {
                         if (ComsProtocolChangeWarningMessage() == MessageboxNew.ButtonResults.OK)
                             dev.Smd4ComsSerialProtocol = (Equipment.SMD4Api.ComsProtocol)value;
@@ -2034,7 +2034,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         }
 
         /// <summary>
-        /// Same pattern; the warning goes to devices whose connection interface is Linux.
+        /// Same pattern; the warning goes to devices connected over TCP.
         /// </summary>
         [DisplayName("Ethernet Mode")]
         [Category("Communication")]
@@ -2046,7 +2046,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 foreach (var dev in SelectedDevices)
                 {
-                    if (dev.Device.connectDes.Interface == Equipment.SMD4Api.ComsInterface.Linux)
+                    if (dev.Device.connectDes.Interface == Equipment.SMD4Api.ComsInterface.Tcp)
                     {
                         if (ComsProtocolChangeWarningMessage() == MessageboxNew.ButtonResults.OK)
                             dev.Smd4ComsNetProtocol = (Equipment.SMD4Api.ComsProtocol)value;
