@@ -70,8 +70,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
         }
 
         /// <summary>
-        /// Reads a project file as SaveAsProjectCommand writes it: the project data from its ".Json" entry, each
-        /// script's text from its file in "Scripts" (the data's own text where the file is missing).
+        /// Reads a project file as SaveAsProjectCommand writes it: the project data from the ".Json" entry at its top,
+        /// each script's text from its file in "Scripts" (the data's own text where the file is missing).
         /// </summary>
         public data ReadProject(string fileName)
         {
@@ -84,10 +84,10 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 {
                     using (var reader = new StreamReader(entry.Open()))
                     {
-                        if (entry.FullName.StartsWith("Scripts"))
-                            scriptFiles[entry.Name] = reader.ReadToEnd();
-                        else if (entry.Name.EndsWith(".Json"))
+                        if (entry.FullName == entry.Name && entry.Name.EndsWith(".Json"))
                             json = reader.ReadToEnd();
+                        else
+                            scriptFiles[entry.Name] = reader.ReadToEnd();
                     }
                 }
             }
