@@ -42,7 +42,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 }
 
                 data project = ReadProject(fileName);
-                if (project == null)
+                if (project?.devices == null || project.gauges == null || project.smd210s == null || project.scripts == null)
                     throw new InvalidDataException("Could not read the project file " + fileName + ".");
 
                 _viewmodel.AddNewProjectCommand.Execute(null);
