@@ -20,7 +20,7 @@ namespace Valberio.Lansatix.Core.Commands
                 dv.StartEnabled = true;
                 dv.StopEnabled = false;
 
-                dv.smdService.Enqueue(new Action(() => { if (dv.Device.smd4Controller != null) { dv.Device.smd4Controller.EmergencyStop(); } else if (dv.Device.smdController != null) { dv.Device.smdController.EmergencyStop(); } }));
+                dv.smdService.Enqueue(new Action(() => { if (dv.Device.smd4Controller != null) { dv.Device.smd4Controller.EmergencyStop(); } else if (dv.Device.smdController != null) { dv.Device.smdController.EmergencyStop(); } else if (dv.Device.smd210Controller != null) { dv.Device.smd210Controller.Kill(); } }));
             }
         }
     }

@@ -19,7 +19,7 @@ namespace Valberio.Lansatix.Core.Commands
                 dv.StartEnabled = true;
                 dv.StopEnabled = false;
 
-                dv.smdService.Enqueue(new System.Action(() => { if (dv.Device.smd4Controller != null) { dv.Device.smd4Controller.QuickStop(); } else if (dv.Device.smdController != null) { dv.Device.smdController.QuickStop(); } }));
+                dv.smdService.Enqueue(new System.Action(() => { if (dv.Device.smd4Controller != null) { dv.Device.smd4Controller.QuickStop(); } else if (dv.Device.smdController != null) { dv.Device.smdController.QuickStop(); } else if (dv.Device.smd210Controller != null) { dv.Device.smd210Controller.Kill(); } }));
             }
         }
     }

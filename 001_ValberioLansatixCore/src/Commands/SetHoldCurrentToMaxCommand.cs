@@ -41,7 +41,7 @@ namespace Valberio.Lansatix.Core.Commands
                     d.HoldCurrent = 1.044;
 
                     // send the trigger to update the form
-                    ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                    (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                 }
             }
             else

@@ -40,7 +40,7 @@ namespace Valberio.Lansatix.Core.Commands
                     d.HoldCurrent = 0;
 
                     // send the trigger to update the form
-                    ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                    (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                 }
             }
             else

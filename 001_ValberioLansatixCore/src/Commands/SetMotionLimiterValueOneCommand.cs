@@ -52,7 +52,7 @@ namespace Valberio.Lansatix.Core.Commands
                     }
 
                     // send the trigger to update the form
-                    ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                    (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                 }
             }
             else

@@ -42,7 +42,7 @@ namespace Valberio.Lansatix.Core.Commands
                     d.RunCurrent = 0;
 
                     // send the trigger to update the form
-                    ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                    (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                 }
             }
             else

@@ -51,7 +51,7 @@ namespace Valberio.Lansatix.Core.Commands
                         d.StopFrequency = d.StartFrequency;
 
                         // send the trigger to update the form
-                        ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                        (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                     }
                 }
 

@@ -44,7 +44,7 @@ namespace Valberio.Lansatix.Core.Commands
                         d.StepFrequency = d.Smd4MotionControlDisplacementPerStep * 15000;
 
                         // send the trigger to update the form
-                        ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                        (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                     }
                 }
             }

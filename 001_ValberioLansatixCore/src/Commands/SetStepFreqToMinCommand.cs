@@ -43,13 +43,13 @@ namespace Valberio.Lansatix.Core.Commands
                     {
                         d.StepFrequency = d.Smd4MotionControlDisplacementPerStep * 1.0198;
 
-                        if (d.StepFrequency > d.StartFrequency)
+                        if (d.StepFrequency < d.StartFrequency)
                         {
                             d.StepFrequency = d.StartFrequency;
                         }
 
                         // send the trigger to update the form
-                        ((SMD4ViewModel)d).TriggerRefreshOfDevicePropertiesPanel();
+                        (d as SMD4ViewModel)?.TriggerRefreshOfDevicePropertiesPanel();
                     }
                 }
             }

@@ -41,10 +41,7 @@ namespace Valberio.Lansatix.Core.Commands
                         case CandidatesViewModel.ControllerType.SMD4:
                             switch (dv.Smd4Mode)
                             {
-                                case Equipment.SMD4Api.Mode.Idle:
-                                    break;
-
-                                case Equipment.SMD4Api.Mode.Halt:
+                                case Equipment.SMD4Api.Mode.Normal:
                                     if (dv.Device.smd4Controller.PortIsOpen || dv.Device.smd4Controller.SocketIsOpen)
                                     {
                                         dv.IsRunning = true;
@@ -53,11 +50,11 @@ namespace Valberio.Lansatix.Core.Commands
                                         {
                                             if (dv.Movement.ToString() == "Absolute")
                                             {
-                                                dv.smdService.Enqueue(new System.Action(() => { dv.Device.smd4Controller.MoveAbsoluteAsync(dv.NewAbsoluteSteps); dv.StepsButtonTimer.Start(); }));
+                                                dv.smdService.Enqueue(new System.Action(() => { dv.Device.smd4Controller.MoveAbsoluteAsync(dv.NewAbsoluteStepsSMD4); dv.StepsButtonTimer.Start(); }));
                                             }
                                             else
                                             {
-                                                dv.smdService.Enqueue(new System.Action(() => { dv.Device.smd4Controller.MoveRelativeAsync(dv.NewRelativeSteps); dv.StepsButtonTimer.Start(); }));
+                                                dv.smdService.Enqueue(new System.Action(() => { dv.Device.smd4Controller.MoveRelativeAsync(dv.NewRelativeStepsSMD4); dv.StepsButtonTimer.Start(); }));
                                             }
                                         }
                                     }

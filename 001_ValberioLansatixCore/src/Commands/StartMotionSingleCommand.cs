@@ -48,9 +48,7 @@ namespace Valberio.Lansatix.Core.Commands
 
                     switch (_device.Smd4Mode)
                     {
-                        case Equipment.SMD4Api.Mode.Accumulator:
-                            break;
-                        case Equipment.SMD4Api.Mode.Step:
+                        case Equipment.SMD4Api.Mode.Normal:
 
 
                             // make sure the device is open ...
@@ -64,8 +62,7 @@ namespace Valberio.Lansatix.Core.Commands
                                 //selected mechanism goes here...
                                 switch (_device.SelectedOption)
                                 {
-                                    case 0:   //velocity
-                                              //select velocity direction
+                                    case 0:   //absolute or relative move
                                         if (_device.Movement.ToString() == "Absolute")
                                         {
                                             _device.smdService.Enqueue(() =>
@@ -105,7 +102,7 @@ namespace Valberio.Lansatix.Core.Commands
                             }
                             break;
 
-                        case Equipment.SMD4Api.Mode.MotionControlSubfunction:
+                        case Equipment.SMD4Api.Mode.Bake:
                             _device.smdService.Enqueue(() =>
                             {
                                 _device.Device.smd4Controller.StartBake();

@@ -48,6 +48,10 @@ namespace Valberio.Lansatix.Core.Commands
                         {
                             i.Device.smdController.Stop();
                         }
+                        else if (i.Device.smd210Controller != null)
+                        {
+                            i.Device.smd210Controller.Kill();
+                        }
                     });
                 }
             }

@@ -60,7 +60,7 @@ namespace Valberio.Lansatix.Core.Services
                         if (counter > 1)
                         {
                             Log(ex);
-                            DeviceComsDesynchronized(a);
+                            DeviceComsDesynchronized?.Invoke(a);
                             while(deviceActionsQueue.TryTake(out _)){}
                         }
                     }

@@ -637,7 +637,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             }));
             smdService.Enqueue(new Action(() =>
             {
-                limitPositivePolarity = Device.smdController.LimitPositivePolarity;
+                LimitPositivePolarity = Device.smdController.LimitPositivePolarity;
             }));
             smdService.Enqueue(new Action(() =>
             {
@@ -645,7 +645,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             }));
             smdService.Enqueue(new Action(() =>
             {
-                limitNegativePolarity = Device.smdController.LimitNegativePolarity;
+                LimitNegativePolarity = Device.smdController.LimitNegativePolarity;
             }));
             smdService.Enqueue(new Action(() =>
             {
@@ -691,6 +691,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         {
             missing = false;
             GetDeviceProperties();
+            devicesViewModel.ReconnectedDevice(this);
         }
         private void ConnectionTimerTick(object sender, EventArgs e)
         {
@@ -1457,7 +1458,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         Device.smdController.LimitPositivePolarity = limitPositivePolarity;
                     });
                 }
-                OnPropertyChanged("limitPositivePolarity");
+                OnPropertyChanged("LimitPositivePolarity");
             }
         }
         public override string PositiveTag

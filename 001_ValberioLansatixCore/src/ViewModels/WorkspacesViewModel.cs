@@ -110,7 +110,7 @@ namespace Valberio.Lansatix.Core.ViewModels
 
             if (_mainWindowViewModel.ProjectViewModel != null)
             {
-                if (_mainWindowViewModel.ProjectViewModel.Svm.Selected.Count == 1)
+                if (_mainWindowViewModel.ProjectViewModel.Svm.Selected.Count == 1 && Workspaces.OfType<ScriptingViewModel>().First().codeEditor != null)
                 {
                     Workspaces.OfType<ScriptingViewModel>().First().codeEditor.Visibility = Visibility.Visible;
                 }

@@ -893,11 +893,13 @@ namespace SMD3API
             _conection = ConectionType.COM;
             ports = SerialPort.GetPortNames();
 
+            _serialPort.Close();//a port still open from a lost connection cannot be renamed
             _serialPort.PortName = connection;//if connection exists direct connect
             try
             {
                 if (SerialNumberConnect(number))
                     return true;
+                _serialPort.Close();
             }
             catch (UnauthorizedAccessException)
             {

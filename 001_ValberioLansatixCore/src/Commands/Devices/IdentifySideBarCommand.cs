@@ -28,7 +28,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices
         {
             foreach (var item in _devices)
             {
-                if (item.IsSelected && item.DeviceConnected)
+                if (item.Selected && item.DeviceConnected)
                     return true;
             }
             return false;

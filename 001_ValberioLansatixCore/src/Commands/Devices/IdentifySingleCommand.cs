@@ -22,7 +22,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices
 
         public override bool CanExecute(object parameter)
         {
-            return _device.IsSelected && _device.DeviceConnected;
+            return _device.Selected && _device.DeviceConnected;
         }
         public override void Execute(object parameter)
         {
