@@ -29,7 +29,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             set
             {
                 isSelected = value;
-                OnPropertyChanged("isSelected");
+                OnPropertyChanged("IsSelected");
             }
         }
 

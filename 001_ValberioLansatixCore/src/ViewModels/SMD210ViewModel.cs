@@ -337,7 +337,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 this.Device.smd210Controller = new SMD210();
             }
             this.smdService = new SmdService();
-            this._ownedDevicesStore = ownedDevicesStore;
+            this._ownedDeviceStore = this._ownedDevicesStore = ownedDevicesStore;
             this.devicesViewModel = devicesViewModel;
             //---Start values for status---
             if (controllerType == CandidatesViewModel.ControllerType.SMD210)

@@ -651,7 +651,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 set
                 {
                     _nudgeStepsSMD4 = value;
-                    OnPropertyChanged("_nudgeStepsSMD4");
+                    OnPropertyChanged("NudgeStepsSMD4");
                 }
             }
 
@@ -901,7 +901,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 set
                 {
                     _newAbsoluteStepsSMD4 = value;
-                    OnPropertyChanged("_newAbsoluteStepsSMD4");
+                    OnPropertyChanged("NewAbsoluteStepsSMD4");
                 }
             }
 
@@ -921,7 +921,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 set
                 {
                     _newRelativeStepsSMD4 = value;
-                    OnPropertyChanged("_newRelativeStepsSMD4");
+                    OnPropertyChanged("NewRelativeStepsSMD4");
                 }
             }
 
