@@ -29,7 +29,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     var candidateViewModel4 = new SMD4ViewModel(new SMD4Model()
                     {
                         Metadata = { Serial = "test" },
-                        Connection = _viewmodel.ComPort.ToString(), ConnectionString = connectionstring,Name = _viewmodel.Name
+                        Connection = _viewmodel.ComPort, ConnectionString = connectionstring,Name = _viewmodel.Name
                         
                     }, _viewmodel._projectViewModel.Dvm, _viewmodel._projectViewModel.ownedDevicesStore,_viewmodel._projectViewModel.WorkspacesViewModel, CandidatesViewModel.ControllerType.DummySMD4);
                     _viewmodel.Candidates.Add(candidateViewModel4);
@@ -39,7 +39,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     var candidateViewModel3 = new SMD3ViewModel(new SMD3Model()
                     {
                         Metadata = { Serial = "test" },
-                        Connection = _viewmodel.ComPort.ToString(), ConnectionString = connectionstring,Name = _viewmodel.Name
+                        Connection = _viewmodel.ComPort, ConnectionString = connectionstring,Name = _viewmodel.Name
 
                     }, _viewmodel._projectViewModel.Dvm, _viewmodel._projectViewModel.ownedDevicesStore,_viewmodel._projectViewModel.WorkspacesViewModel, CandidatesViewModel.ControllerType.DummySMD3);
                     _viewmodel.Candidates.Add(candidateViewModel3);
@@ -49,7 +49,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     var candidateViewModel5 = new NGC3ViewModel(new NGC3Model()
                     {
                         Metadata = { Serial = "test" },
-                        Connection = _viewmodel.ComPort.ToString(),ConnectionString = connectionstring,Name = _viewmodel.Name
+                        Connection = _viewmodel.ComPort,ConnectionString = connectionstring,Name = _viewmodel.Name
 
                     }, _viewmodel._projectViewModel.Dvm, _viewmodel._projectViewModel.ownedDevicesStore, CandidatesViewModel.ControllerType.DummyNGC3);
                     _viewmodel.Candidates.Add(candidateViewModel5);
@@ -61,7 +61,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     {
 
                         Metadata = { Serial = "test" },
-                        Connection = _viewmodel.ComPort.ToString(),ConnectionString = connectionstring,Name = _viewmodel.Name
+                        Connection = _viewmodel.ComPort,ConnectionString = connectionstring,Name = _viewmodel.Name
 
                     }, _viewmodel._projectViewModel.Dvm, _viewmodel._projectViewModel.ownedDevicesStore, CandidatesViewModel.ControllerType.DummySMD210);
                     _viewmodel.Candidates.Add(candidateViewModel2);
