@@ -1,6 +1,6 @@
 using AutocompleteMenuNS;
 using FastColoredTextBoxNS;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -355,6 +355,8 @@ namespace Valberio.Lansatix.Core.Controls
             _innerTextbox.InsertText("\r", true);
         }
 
+        public void PlaceCode(string codeLine) => PlaceCode(new[] { codeLine });
+
         public void PlaceSnippet(string[] snippet)
         {
             try
@@ -536,7 +538,7 @@ namespace Valberio.Lansatix.Core.Controls
         {
             if (vm == null) return;
 
-            if (vm.State == ScriptingEngineService.EngineState.Stopped)
+            if (vm.State == ScriptingEngineService.EngineState.Idle)
                 LineHighlightExecutionPausedLine.Clear();
 
             if (vm?.Selected.Count() == 1)

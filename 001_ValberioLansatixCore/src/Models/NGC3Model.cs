@@ -1,4 +1,3 @@
-using Valberio.Lansatix.Core.Extensions;
 using SMD210API;
 using SMD3API;
 

@@ -1,5 +1,4 @@
 using Valberio.Lansatix.Core.Data;
-using Valberio.Lansatix.Core.Extensions;
 using SMD210API;
 using SMD3API;
 using System.Collections.ObjectModel;

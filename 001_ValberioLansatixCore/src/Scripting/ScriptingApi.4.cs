@@ -1,12 +1,6 @@
-using Valberio.Core.Safety;
-using Valberio.Equipment.CubeProgApi;
-using Valberio.Equipment.CubeProgApi.Targets.STM8S.Devices;
 using Valberio.Equipment.SMD4Api;
 using Valberio.Lansatix.Core.DataAccess;
-using Valberio.Lansatix.Core.Scripting.JavaScriptFunctions;
 using Valberio.Lansatix.Core.ViewModels;
-using Valberio.Tools.EasyUdp;
-using CommonServiceLocator;
 using Jint.Native.Function;
 using Newtonsoft.Json.Linq;
 using System;
@@ -191,7 +185,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue((Action)(() =>
                     {
-                        device.LimitPositivePolarity = value ? SMD3API.Polarity.SignalLow : SMD3API.Polarity.SignalHigh;
+                        device.LimitPositivePolarity = value ? SMD3API.Polarity.Active_Low : SMD3API.Polarity.Active_High;
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
@@ -264,7 +258,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue((Action)(() =>
                     {
-                        device.LimitNegativePolarity = value ? SMD3API.Polarity.SignalLow : SMD3API.Polarity.SignalHigh;
+                        device.LimitNegativePolarity = value ? SMD3API.Polarity.Active_Low : SMD3API.Polarity.Active_High;
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
@@ -341,11 +335,11 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue((Action)(() =>
                     {
-                        device.LimitPositivePolarity = value ? SMD3API.Polarity.SignalLow : SMD3API.Polarity.SignalHigh;
+                        device.LimitPositivePolarity = value ? SMD3API.Polarity.Active_Low : SMD3API.Polarity.Active_High;
                     }));
                     device.smdService.Enqueue((Action)(() =>
                     {
-                        device.LimitNegativePolarity = value ? SMD3API.Polarity.SignalLow : SMD3API.Polarity.SignalHigh;
+                        device.LimitNegativePolarity = value ? SMD3API.Polarity.Active_Low : SMD3API.Polarity.Active_High;
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();

@@ -1,4 +1,3 @@
-using Valberio.Lansatix.Core.WPF_CustomControls;
 using Valberio.Lansatix.Core.ViewModels;
 using System;
 using System.Linq;
@@ -355,7 +354,7 @@ namespace Valberio.Lansatix.Core.Scripting
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
-                    if (device.Smd4Mode != Mode.LIMITED)
+                    if (device.Smd4Mode != Equipment.SMD4Api.Mode.LIMITED)
                         throw new ArgumentException(device.DisplayName + " ERR -6 Not possibile in mode");
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>
@@ -374,7 +373,7 @@ namespace Valberio.Lansatix.Core.Scripting
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
-                    if (device.Smd3Mode != SMD3API.Mode.LIMITED)
+                    if (device.Smd3Mode != SMD3API.Mode.StepDir)
                         throw new ArgumentException(device.DisplayName + " ERR -6 Not possibile in mode");
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>

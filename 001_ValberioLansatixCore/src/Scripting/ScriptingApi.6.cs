@@ -1,6 +1,5 @@
 using System;
 using Valberio.Equipment.SMD4Api;
-using Valberio.Lansatix.Core.Backend;
 using Valberio.Lansatix.Core.ViewModels;
 
 namespace Valberio.Lansatix.Core.Scripting

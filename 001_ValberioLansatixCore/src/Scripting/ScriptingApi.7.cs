@@ -20,7 +20,7 @@ namespace Valberio.Lansatix.Core.Scripting
 
             for (var i = 0; i < res.Count(); i++)
             {
-                if (this.selectedDevice[i].DeviceType == Valberio.Lansatix.Core.Model.DeviceTypeEnum.SMD4)
+                if (this.selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     var mac = string.Join(":", this.selectedDevice[i].Smd4ComsNetMAC.GetAddressBytes().Select(z => z.ToString("X2")).ToArray());

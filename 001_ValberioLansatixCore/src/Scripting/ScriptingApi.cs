@@ -2,10 +2,11 @@ using System;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Valberio.Lansatix.Core.ViewModels;
+using Valberio.Lansatix.Core.Models;
 using System.Threading;
 namespace Valberio.Lansatix.Core.Scripting
 {
-    public class ScriptingApi
+    public partial class ScriptingApi
     {
         private readonly ScriptingEngineService _scriptingEngineService;
         private readonly ObservableCollection<DeviceBaseClassViewModel> _devices;
@@ -116,7 +117,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 {
                     if (device.Device.Name == name)
                     {
-                        if (device.Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected)
+                        if (device.Device.Status != DeviceModel.State.Disconnected)
                         {
                             selectedDevice.Add(device);
                             return true;
@@ -128,7 +129,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 {
                     if (device.Device.Name == name)
                     {
-                        if (device.Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected)
+                        if (device.Device.Status != DeviceModel.State.Disconnected)
                         {
                             selectedDevice.Add(device);                           
                             return true;
@@ -149,12 +150,12 @@ public bool Select(int device)
             selectedDevice.Clear();
             if (device < _devices.Count() && device >= 0)
             {
-                if (_devices[device].Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected && _devices[device].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (_devices[device].Device.Status != DeviceModel.State.Disconnected && _devices[device].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     selectedDevice.Add(_devices[device]);
                     return true;
                 }
-                if (_devices[device].Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected && _devices[device].DeviceType == CandidatesViewModel.ControllerType.SMD3)
+                if (_devices[device].Device.Status != DeviceModel.State.Disconnected && _devices[device].DeviceType == CandidatesViewModel.ControllerType.SMD3)
                 {
                     selectedDevice.Add(_devices[device]);
                     return true;
@@ -176,11 +177,11 @@ public bool Select(int device)
             {
                 if (devices[i] < _devices.Count())
                 {
-                    if (_devices[devices[i]].Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected && _devices[devices[i]].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                    if (_devices[devices[i]].Device.Status != DeviceModel.State.Disconnected && _devices[devices[i]].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                     {
                         selectedDevice.Add(_devices[devices[i]]);
                     }
-                    else if (_devices[devices[i]].Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected && _devices[devices[i]].DeviceType == CandidatesViewModel.ControllerType.SMD3)
+                    else if (_devices[devices[i]].Device.Status != DeviceModel.State.Disconnected && _devices[devices[i]].DeviceType == CandidatesViewModel.ControllerType.SMD3)
                     {
                         selectedDevice.Add(_devices[devices[i]]);
                     }
@@ -214,11 +215,11 @@ public bool Select(int device)
                 {
                     if (_devices[j].DisplayName == names[i])
                     {
-                        if (_devices[j].Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected && _devices[j].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                        if (_devices[j].Device.Status != DeviceModel.State.Disconnected && _devices[j].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                         {
                             selectedDevice.Add(_devices[j]);
                         } 
-                        else if (_devices[j].Device.Status == Valberio.Equipment.Device.Comm.IsConnected.Connected && _devices[j].DeviceType == CandidatesViewModel.ControllerType.SMD3)
+                        else if (_devices[j].Device.Status != DeviceModel.State.Disconnected && _devices[j].DeviceType == CandidatesViewModel.ControllerType.SMD3)
                         {
                             selectedDevice.Add(_devices[j]);
                         }

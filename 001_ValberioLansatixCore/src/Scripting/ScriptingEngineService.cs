@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using ToastNotifications.Messages;
 using System.Windows.Forms;
 using Valberio.Lansatix.Core.ViewModels;
 using Valberio.Lansatix.Core.Logging;

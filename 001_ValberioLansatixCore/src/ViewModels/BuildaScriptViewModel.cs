@@ -1,9 +1,6 @@
-using Valberio.Lansatix.Core.Commands.Logic;
 using Valberio.Lansatix.Core.Data;
-using Valberio.Lansatix.Core.Helpers;
 using Valberio.Lansatix.Core.Commands.Scripts.BuildAScript;
-using Valberio.Lansatix.Core.Attributes;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using Valberio.Equipment.SMD4Api;
 using SMD3API;
 using System;
@@ -158,7 +155,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             { TextBoxText = "Delay", Unit = "ms" });
 
             //Freewheel
-            smd3Commands.Add(new SMD3CodeLine<Freewheel>("Freewheel - ", 1, "Change freewheel mode of selected motor", "Motor")
+            smd3Commands.Add(new SMD3CodeLine<SMD3API.Freewheel>("Freewheel - ", 1, "Change freewheel mode of selected motor", "Motor")
             { TextBoxText = "Freewheel Mode", Key = 3 });
 
             //Tsel

@@ -1,4 +1,3 @@
-using Valberio.Lansatix.Core.Attributes;
 using Valberio.Lansatix.Core.Models;
 
 namespace Valberio.Lansatix.Core.ViewModels

@@ -11,7 +11,6 @@
 using Valberio.Lansatix.Core.Commands;
 using Valberio.Lansatix.Core.Commands.Devices;
 using Valberio.Lansatix.Core.Commands.Devices.NGC3Commands;
-using Valberio.Lansatix.Core.Commands.Devices.SMD210;
 using Valberio.Lansatix.Core.Controls;
 using Valberio.Lansatix.Core.Models;
 using Valberio.Lansatix.Core.Properties;
@@ -283,7 +282,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             // enum for every device type in this class.
                             if (stepMotor.Device.smd4Controller.PortIsOpen || stepMotor.Device.smd4Controller.SocketIsOpen)
                             {
-                                if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -295,7 +294,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         {
                             if (stepMotor.Device.smdController.PortIsOpen)
                             {
-                                if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -484,7 +483,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             // still counts when its status is Disconnected.
                             if (!stepMotor.Device.smd4Controller.PortIsOpen || !stepMotor.Device.smd4Controller.SocketIsOpen)
                             {
-                                if (stepMotor.Device.Status == SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status == DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -495,7 +494,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         {
                             if (!stepMotor.Device.smdController.PortIsOpen)
                             {
-                                if (stepMotor.Device.Status == SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status == DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -508,7 +507,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         {
                             if (!stepMotor.Device.ngc3controller.PortIsOpen)
                             {
-                                if (stepMotor.Device.Status == SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status == DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -519,7 +518,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         {
                             if (!stepMotor.Device.smd210Controller.PortIsOpen)
                             {
-                                if (stepMotor.Device.Status == SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status == DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -557,7 +556,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             // For an SMD4, either an open port or an open socket is enough.
                             if (stepMotor.Device.smd4Controller.PortIsOpen || stepMotor.Device.smd4Controller.SocketIsOpen)
                             {
-                                if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -568,7 +567,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         {
                             if (stepMotor.Device.smdController.PortIsOpen)
                             {
-                                if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -580,7 +579,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             if (stepMotor.Device.ngc3controller.PortIsOpen)
                             {
                                 //Fine to close the port if it's failed to attach. It makes it easier.
-                                if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -592,7 +591,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             if (stepMotor.Device.smd210Controller.PortIsOpen)
                             {
                                 //Fine to close the port if it's failed to attach. It makes it easier.
-                                if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                                if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                                 {
                                     return true;
                                 }
@@ -1042,7 +1041,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         // Disconnected gauges are skipped, and the search goes on to the next one.
                         if (stepMotor.DeviceType == CandidatesViewModel.ControllerType.NGC3 || stepMotor.DeviceType == CandidatesViewModel.ControllerType.DummyNGC3)
                         {
-                            if (stepMotor.Device.Status != SMDLibrary.SMD3.Status.Disconnected)
+                            if (stepMotor.Device.Status != DeviceModel.State.Disconnected)
                             {
                                 return true;
                             }

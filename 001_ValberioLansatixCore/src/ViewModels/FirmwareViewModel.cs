@@ -2,7 +2,6 @@ using Valberio.CubeProgApi_1;
 using Valberio.Lansatix.Core.Controls;
 using Valberio.Lansatix.Core.Commands.Project;
 using Valberio.Lansatix.Core.Data;
-using Valberio.Lansatix.Core.Utilities;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;

@@ -5,14 +5,13 @@ namespace Valberio.Lansatix.Core.ViewModels
     using System.Linq;
     using System.Windows;
 
-    using Valberio.CubeProgApi;
     using Valberio.Lansatix.Core.Commands;
     using Valberio.Lansatix.Core.Models;
     using Valberio.Lansatix.Core.Stores;
     using Valberio.Lansatix.Core.Services;
 
-    using Microsoft.Toolkit.Mvvm.Input;
-    using Microsoft.Toolkit.Mvvm.ComponentModel;
+    using CommunityToolkit.Mvvm.Input;
+    using CommunityToolkit.Mvvm.ComponentModel;
     using SMD210API;
 
 

@@ -12,7 +12,7 @@ using System.Windows.Input;
 using Valberio.Lansatix.Core.Models;
 using Valberio.Lansatix.Core.Stores;
 using Valberio.Equipment.SMD4Api;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using System.Reflection;
 
 namespace Valberio.Lansatix.Core.ViewModels

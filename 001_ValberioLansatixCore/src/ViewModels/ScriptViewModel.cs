@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Input;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 using Valberio.Lansatix.Core.Models;
 using Valberio.Lansatix.Core.Commands;
-using Valberio.Lansatix.Core.Controls.CodeTextboxHost;
+using static Valberio.Lansatix.Core.Controls.CodeTextboxHost;
 using Valberio.Lansatix.Core.Stores;
 
 namespace Valberio.Lansatix.Core.ViewModels

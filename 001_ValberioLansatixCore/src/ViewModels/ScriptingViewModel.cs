@@ -176,7 +176,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         }
         void ScriptEngine_StateChanged(object sender, System.EventArgs e)
         {
-            if (scriptEngine.State == ScriptingEngineService.EngineState.Ready)
+            if (scriptEngine.State == ScriptingEngineService.EngineState.Idle)
             {
                 StartOrContinueButtonText = "Start";
             }

@@ -1,5 +1,3 @@
-using Valberio.Lansatix.Core.Extensions;
-using Valberio.Lansatix.Core.Input;
 using Valberio.Lansatix.Core.Scripting;
 using Valberio.Lansatix.Core.ViewModels;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Net.Sgoliver.NRtfTree.Data;
 using Net.Sgoliver.NRtfTree.Util;
 
 namespace Valberio.Lansatix.Wpf.Scripting
