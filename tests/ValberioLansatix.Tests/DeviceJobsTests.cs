@@ -29,8 +29,9 @@ namespace ValberioLansatix.Tests
                 smd3.Stop(); // StopMotionCommand
                 Assert.Equal(0, smd3.ActualStepFrequency);
 
-                // ConnectCommand: a serial that does not answer leaves no port open (S18c), the device's serial reconnects
+                // DisconnectCommand, then ConnectCommand: a serial that does not answer leaves no port open (S18c)
                 string port = smd3.PortName;
+                smd3.Disconnect();
                 Assert.False(smd3.ConnectSerialNumber(port, "00000-000"));
                 Assert.False(smd3.PortIsOpen);
                 Assert.True(smd3.ConnectSerialNumber(port, "12345-678"));
