@@ -106,9 +106,10 @@ namespace FastColoredTextBoxNS
             var regex = new Regex(allowedCharPattern);
             string text = tb.Text;
             int from = tb.PlaceToPosition(start), to = from;
-            while (from > 0 && regex.IsMatch(text[from - 1].ToString()))
+            // '\r' belongs to the line break, which the pattern knows as '\n'
+            while (from > 0 && text[from - 1] != '\r' && regex.IsMatch(text[from - 1].ToString()))
                 from--;
-            while (to < text.Length && regex.IsMatch(text[to].ToString()))
+            while (to < text.Length && text[to] != '\r' && regex.IsMatch(text[to].ToString()))
                 to++;
             return new Range(tb, tb.PositionToPlace(from), tb.PositionToPlace(to));
         }
@@ -290,14 +291,9 @@ namespace FastColoredTextBoxNS
 
         public Place PointToPlace(Point point)
         {
-            int y = Math.Max(0, point.Y - box.Top);
-            int line = Math.Min(LinesCount - 1, FirstVisibleLine + y / LineHeight);
             int x = point.X - box.Left;
-            if (x <= 0)
-                return new Place(0, line);
-            int pos = box.GetCharIndexFromPosition(new Point(x, y));
-            var place = PositionToPlace(pos);
-            return place.iLine == line ? place : new Place(0, line);
+            var place = PositionToPlace(box.GetCharIndexFromPosition(new Point(Math.Max(1, x), point.Y - box.Top)));
+            return x <= 0 ? new Place(0, place.iLine) : place;
         }
 
         public void Undo()
@@ -383,6 +379,15 @@ namespace FastColoredTextBoxNS
 
         private int LineHeight => Math.Max(1, box.Font.Height);
 
+        /// <summary>The top of the line beside the text, in this control's coordinates.</summary>
+        private int LineTop(int line)
+        {
+            int index = box.GetFirstCharIndexFromLine(line);
+            if (index >= 0 && index < box.TextLength)
+                return box.GetPositionFromCharIndex(index).Y + box.Top;
+            return line <= 0 ? box.Top : LineTop(line - 1) + LineHeight;
+        }
+
         private int FirstVisibleLine => box.GetLineFromCharIndex(box.GetCharIndexFromPosition(new Point(1, 1)));
 
         private static Place Shift(Place p, int iLine, int shift) => p.iLine == iLine ? new Place(Math.Max(0, p.iChar + shift), iLine) : p;
@@ -462,8 +467,8 @@ namespace FastColoredTextBoxNS
         private void OnPaintGutter(PaintEventArgs e)
         {
             e.Graphics.Clear(SystemColors.Control);
-            int first = FirstVisibleLine, count = LinesCount;
-            for (int i = first, y = box.Top; i < count && y < gutter.Height; i++, y += LineHeight)
+            int count = LinesCount;
+            for (int i = FirstVisibleLine, y = LineTop(i); i < count && y < gutter.Height; y = LineTop(++i))
                 PaintLine?.Invoke(this, new PaintLineEventArgs(i, new Rectangle(0, y, gutter.Width - 1, LineHeight), e.Graphics, e.ClipRectangle));
         }
 
