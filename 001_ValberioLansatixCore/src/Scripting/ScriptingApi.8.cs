@@ -165,7 +165,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 }
                 catch (Exception ex)
                 {
-                    error = ex;
+                    error = (ex as AggregateException)?.InnerException ?? ex;
                 }
                 finally
                 {
