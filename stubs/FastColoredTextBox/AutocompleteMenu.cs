@@ -150,7 +150,7 @@ namespace AutocompleteMenuNS
                     Hovered?.Invoke(this, new HoveredEventArgs { Item = (AutocompleteItem)list.Items[i] });
             };
             list.DoubleClick += (s, e) => Accept();
-            popup = new Form { FormBorderStyle = FormBorderStyle.None, ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, TopMost = true };
+            popup = new PopupForm { FormBorderStyle = FormBorderStyle.None, ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, TopMost = true };
             popup.Controls.Add(list);
         }
 
@@ -243,6 +243,12 @@ namespace AutocompleteMenuNS
         {
             if (IsShown)
                 popup.Hide();
+        }
+
+        /// <summary>Shown without taking the focus from the editor.</summary>
+        private sealed class PopupForm : Form
+        {
+            protected override bool ShowWithoutActivation => true;
         }
 
         private void List_DrawItem(object sender, DrawItemEventArgs e)
