@@ -1831,8 +1831,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         #endregion
         #region Step and direction
         /// <summary>
-        /// SMD3 step edge. DeviceMode rewrites it to FallAndRise when entering Normal, Joystick or
-        /// StepDirection mode.
+        /// SMD3 step edge. DeviceMode rewrites it to Both when entering Joystick or StepDir mode.
         /// </summary>
         [DisplayName("Edge")]
         [Category("Step and direction")]

@@ -763,6 +763,10 @@ namespace Valberio.Equipment.SMD4Api
         /// </summary>
         public void ResetToBootloader() => resetToBootloader.Execute();
 
+        // the core's ResetHardwareCommand and IncrementalEncoderResetZCommand (restart; zero the incremental encoder at Z)
+        public void ResetHardware() => new CommandClass(sendReceive, "RESET").Execute();
+        public void EncoderIncrementalResetZ() => new CommandClass(sendReceive, "ENCRSTZ").Execute();
+
         #endregion
     }
 }
