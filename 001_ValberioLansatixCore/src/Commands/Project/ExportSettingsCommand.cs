@@ -46,7 +46,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             };
             if (sfd1.ShowDialog() == DialogResult.OK)
             {
-                var data = SerializeData();
+                var data = SerializeData(device);
 
                     if (data != null)
                     {
@@ -57,52 +57,53 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
         }
 
-        public string SerializeData()
+        public string SerializeData(DeviceBaseClassViewModel device)
         {
-            if (_viewmodel.DeviceMode.HasValue)
+            if (device.Device.smdController != null)
             {
                 List<settings> saveSettings = new List<settings>();
 
 
                 saveSettings.Add(new settings()
                 {
-                    DeviceName = _viewmodel.DeviceName,
-                    DeviceJoystickMode = _viewmodel.DeviceJoyStickMode,
+                    DeviceName = device.DisplayName,
+                    DeviceJoystickMode = device.DeviceJoyStickMode,
+                    Smd3Mode = device.Smd3Mode,
 
-                    JoystickAutoSelect = _viewmodel.JoystickEnable,
-                    UseExternal = _viewmodel.UseExternal,
-                    RunCurrent = _viewmodel.RunCurrent,
-                    HoldCurrent = _viewmodel.HoldCurrent,
-                    AccelerationCurrent = _viewmodel.AccelerationCurrent,
-                    CurrentReductionDelay = _viewmodel.CurrentReductionDelay,
+                    JoystickAutoSelect = device.JoystickEnable,
+                    UseExternal = device.UseExternal,
+                    RunCurrent = device.RunCurrent,
+                    HoldCurrent = device.HoldCurrent,
+                    AccelerationCurrent = device.AccelerationCurrent,
+                    CurrentReductionDelay = device.CurrentReductionDelay,
 
-                    PowerDownDelay = _viewmodel.PowerDownDelay,
-                    Freewheel = _viewmodel.Freewheel,
-                    TemperatureSensor = _viewmodel.TemperatureSensor,
-                    AccelerationTime = _viewmodel.AccelerationTime,
-                    DecelerationTime = _viewmodel.DecelerationTime,
-                    StartFrequency = _viewmodel.StartFrequency,
-                    Acceleration = _viewmodel.Acceleration,
-                    StepFrequency = _viewmodel.StepFrequency,
-                    Deceleration = _viewmodel.Deceleration,
-                    StopFrequency = _viewmodel.StopFrequency,
-                    WaitTime = _viewmodel.WaitTime,
-                    FullStepTransition = _viewmodel.FullStepTransition,
-                    FullToMicroTransition = _viewmodel.FullToMicroTransition,
-                    MicroStepResolution = _viewmodel.MicroStepResolution,
-                    GlobalLimits = _viewmodel.GlobalLimits,
-                    LimitPositive = _viewmodel.LimitPositive,
-                    LimitPositiveEnable = _viewmodel.LimitPositiveEnable,
-                    LimitPositivePolarity = _viewmodel.LimitPositivePolarity,
-                    PositiveTag = _viewmodel.PositiveTag,
-                    LimitNegative = _viewmodel.LimitNegative,
-                    LimitnegativeEnable = _viewmodel.LimitNegativeEnable,
-                    LimitNegativePolarity = _viewmodel.LimitNegativePolarity,
-                    NegativeTag = _viewmodel.NegativeTag,
-                    Baketemp = _viewmodel.BakeTemp,
-                    StepEdge = _viewmodel.StepEdge,
-                    StepInterpolation = _viewmodel.StepInterpolation,
-                    LimitStopMode = _viewmodel.LimitStopMode
+                    PowerDownDelay = device.PowerDownDelay,
+                    Freewheel = device.Freewheel,
+                    TemperatureSensor = device.TemperatureSensor,
+                    AccelerationTime = device.AccelerationTime,
+                    DecelerationTime = device.DecelerationTime,
+                    StartFrequency = device.StartFrequency,
+                    Acceleration = device.Acceleration,
+                    StepFrequency = device.StepFrequency,
+                    Deceleration = device.Deceleration,
+                    StopFrequency = device.StopFrequency,
+                    WaitTime = device.WaitTime,
+                    FullStepTransition = device.FullStepTransition,
+                    FullToMicroTransition = device.FullToMicroTransition,
+                    MicroStepResolution = device.MicroStepResolution,
+                    GlobalLimits = device.GlobalLimits,
+                    LimitPositive = device.LimitPositive,
+                    LimitPositiveEnable = device.LimitPositiveEnable,
+                    LimitPositivePolarity = device.LimitPositivePolarity,
+                    PositiveTag = device.PositiveTag,
+                    LimitNegative = device.LimitNegative,
+                    LimitnegativeEnable = device.LimitNegativeEnable,
+                    LimitNegativePolarity = device.LimitNegativePolarity,
+                    NegativeTag = device.NegativeTag,
+                    Baketemp = device.BakeTemp,
+                    StepEdge = device.StepEdge,
+                    StepInterpolation = device.StepInterpolation,
+                    LimitStopMode = device.LimitStopMode
                 });
                 JsonSerializer serializer = new JsonSerializer
                 {
@@ -121,57 +122,57 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 return json;
             }
 
-            if (_viewmodel.DeviceModeSMD4.HasValue)
+            if (device.Device.smd4Controller != null)
             {
                 List<settingsSMD4> saveSettings = new List<settingsSMD4>();
 
 
                 saveSettings.Add(new settingsSMD4()
                 {
-                    DeviceName = _viewmodel.DeviceName,
-                    DeviceModeSMD4 = _viewmodel.DeviceModeSMD4.Value,
-                    SMD4DeviceJoyStickMode = _viewmodel.SMD4DeviceJoyStickMode,
-                    JoystickAutoSelect = _viewmodel.JoystickEnable,
-                    UseExternal = _viewmodel.UseExternal,
-                    RunCurrent = _viewmodel.RunCurrent,
-                    HoldCurrent = _viewmodel.HoldCurrent,
-                    AccelerationCurrent = _viewmodel.AccelerationCurrent,
-                    CurrentReductionDelay = _viewmodel.CurrentReductionDelay,
+                    DeviceName = device.DisplayName,
+                    DeviceModeSMD4 = device.Smd4Mode,
+                    SMD4DeviceJoyStickMode = device.SMD4DeviceJoyStickMode,
+                    JoystickAutoSelect = device.JoystickEnable,
+                    UseExternal = device.UseExternal,
+                    RunCurrent = device.RunCurrent,
+                    HoldCurrent = device.HoldCurrent,
+                    AccelerationCurrent = device.AccelerationCurrent,
+                    CurrentReductionDelay = device.CurrentReductionDelay,
 
-                    PowerDownDelay = _viewmodel.PowerDownDelay,
-                    FreewheelSMD4 = _viewmodel.FreewheelSMD4,
-                    TemperatureSensorSMD4 = _viewmodel.TemperatureSensorSMD4,
-                    AccelerationTime = _viewmodel.AccelerationTime,
-                    DecelerationTime = _viewmodel.DecelerationTime,
-                    StartFrequency = _viewmodel.StartFrequency,
-                    Acceleration = _viewmodel.Acceleration,
-                    StepFrequency = _viewmodel.StepFrequency,
-                    Deceleration = _viewmodel.Deceleration,
-                    StopFrequency = _viewmodel.StopFrequency,
-                    WaitTime = _viewmodel.WaitTime,
-                    FullStepTransition = _viewmodel.FullStepTransition,
-                    FullToMicroTransition = _viewmodel.FullToMicroTransition,
-                    MicroStepResolutionSMD4 = _viewmodel.MicroStepResolutionSMD4,
-                    GlobalLimits = _viewmodel.GlobalLimits,
-                    LimitPositive = _viewmodel.LimitPositive,
-                    LimitPositiveEnable = _viewmodel.LimitPositiveEnable,
-                    LimitPositivePolaritySMD4 = _viewmodel.LimitPositivePolaritySMD4,
-                    PositiveTag = _viewmodel.PositiveTag,
-                    LimitNegative = _viewmodel.LimitNegative,
-                    LimitnegativeEnable = _viewmodel.LimitNegativeEnable,
-                    LimitNegativePolaritySMD4 = _viewmodel.LimitNegativePolaritySMD4,
-                    NegativeTag = _viewmodel.NegativeTag,
-                    Baketemp = _viewmodel.BakeTemp,
-                    StepEdgeSMD4 = _viewmodel.StepEdgeSMD4,
-                    StepInterpolationSMD4 = _viewmodel.StepInterpolationSMD4,
-                    LimitStopModeSMD4 = _viewmodel.LimitStopModeSMD4,
-                    BoostEnableSMD4 = _viewmodel.BoostEnableSMD4,
-                    RSModeSMD4 = _viewmodel.RSModeSMD4,
-                    USBModeSMD4 = _viewmodel.USBModeSMD4,
-                    SERModeSMD4 = _viewmodel.SERModeSMD4,
-                    ETHModeSMD4 = _viewmodel.ETHModeSMD4,
-                    SlaveAddressSMD4 = _viewmodel.SlaveAddressSMD4,
-                    BaudRateSMD4 = _viewmodel.BaudRateSMD4
+                    PowerDownDelay = device.PowerDownDelay,
+                    FreewheelSMD4 = device.FreewheelSMD4,
+                    TemperatureSensorSMD4 = device.TemperatureSensorSMD4,
+                    AccelerationTime = device.AccelerationTime,
+                    DecelerationTime = device.DecelerationTime,
+                    StartFrequency = device.StartFrequency,
+                    Acceleration = device.Acceleration,
+                    StepFrequency = device.StepFrequency,
+                    Deceleration = device.Deceleration,
+                    StopFrequency = device.StopFrequency,
+                    WaitTime = device.WaitTime,
+                    FullStepTransition = device.FullStepTransition,
+                    FullToMicroTransition = device.FullToMicroTransition,
+                    MicroStepResolutionSMD4 = device.MicroStepResolutionSMD4,
+                    GlobalLimits = device.GlobalLimits,
+                    LimitPositive = device.LimitPositive,
+                    LimitPositiveEnable = device.LimitPositiveEnable,
+                    LimitPositivePolaritySMD4 = device.LimitPositivePolaritySMD4,
+                    PositiveTag = device.PositiveTag,
+                    LimitNegative = device.LimitNegative,
+                    LimitnegativeEnable = device.LimitNegativeEnable,
+                    LimitNegativePolaritySMD4 = device.LimitNegativePolaritySMD4,
+                    NegativeTag = device.NegativeTag,
+                    Baketemp = device.BakeTemp,
+                    StepEdgeSMD4 = device.StepEdgeSMD4,
+                    StepInterpolationSMD4 = device.StepInterpolationSMD4,
+                    LimitStopModeSMD4 = device.LimitStopModeSMD4,
+                    BoostEnableSMD4 = device.BoostEnableSMD4,
+                    RSModeSMD4 = device.Smd4ComsSerialRsMode,
+                    USBModeSMD4 = device.Smd4ComsUsbProtocol,
+                    SERModeSMD4 = device.Smd4ComsSerialProtocol,
+                    ETHModeSMD4 = device.Smd4ComsNetProtocol,
+                    SlaveAddressSMD4 = device.Smd4ComsSerialSlaveAddress,
+                    BaudRateSMD4 = device.Smd4ComsSerialBaud
                 });
                 JsonSerializer serializer = new JsonSerializer
                 {

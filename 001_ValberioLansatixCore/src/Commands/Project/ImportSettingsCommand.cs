@@ -32,7 +32,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
             if (saveFile.ShowDialog() == DialogResult.OK)
             {
-                if (saveFile.FileName.EndsWith(".Json"))
+                if (saveFile.FileName.EndsWith(".Json", StringComparison.OrdinalIgnoreCase))
                 {
                     try
                     {
@@ -47,121 +47,121 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.importing = true;
                                 _viewmodel.DeviceName = set[0].DeviceName;
                                 _viewmodel.GlobalLimits = set[0].GlobalLimits;
-                                _viewmodel.SelectedDevices[0].GlobalLimits = (bool)set[0].GlobalLimits;
+                                device.GlobalLimits = (bool)set[0].GlobalLimits;
                                 _viewmodel.LimitPositive = set[0].LimitPositive;
-                                _viewmodel.SelectedDevices[0].LimitPositive = set[0].LimitPositive;
+                                device.LimitPositive = set[0].LimitPositive;
                                 _viewmodel.LimitPositiveEnable = set[0].LimitPositiveEnable;
-                                _viewmodel.SelectedDevices[0].LimitPositiveEnable = (bool)set[0].LimitPositiveEnable;
+                                device.LimitPositiveEnable = (bool)set[0].LimitPositiveEnable;
                                 _viewmodel.LimitPositivePolaritySMD4 = set[0].LimitPositivePolaritySMD4;
-                                _viewmodel.SelectedDevices[0].LimitPositivePolaritySMD4 = (Equipment.SMD4Api.SignalPolarity)set[0].LimitPositivePolaritySMD4;
+                                device.LimitPositivePolaritySMD4 = (Equipment.SMD4Api.SignalPolarity)set[0].LimitPositivePolaritySMD4;
                                 _viewmodel.PositiveTag = set[0].PositiveTag;
-                                _viewmodel.SelectedDevices[0].PositiveTag = set[0].PositiveTag;
+                                device.PositiveTag = set[0].PositiveTag;
 
                                 _viewmodel.LimitNegative = set[0].LimitNegative;
-                                _viewmodel.SelectedDevices[0].LimitNegative = set[0].LimitNegative;
+                                device.LimitNegative = set[0].LimitNegative;
                                 _viewmodel.LimitNegativeEnable = set[0].LimitnegativeEnable;
-                                _viewmodel.SelectedDevices[0].LimitNegativeEnable = (bool)set[0].LimitnegativeEnable;
+                                device.LimitNegativeEnable = (bool)set[0].LimitnegativeEnable;
                                 _viewmodel.LimitNegativePolaritySMD4 = set[0].LimitNegativePolaritySMD4;
-                                _viewmodel.SelectedDevices[0].LimitNegativePolaritySMD4 = (Equipment.SMD4Api.SignalPolarity)set[0].LimitNegativePolaritySMD4;
+                                device.LimitNegativePolaritySMD4 = (Equipment.SMD4Api.SignalPolarity)set[0].LimitNegativePolaritySMD4;
                                 _viewmodel.NegativeTag = set[0].NegativeTag;
-                                _viewmodel.SelectedDevices[0].NegativeTag = set[0].NegativeTag;
+                                device.NegativeTag = set[0].NegativeTag;
                                 _viewmodel.BakeTemp = set[0].Baketemp;
-                                _viewmodel.SelectedDevices[0].BakeTemp = (int)set[0].Baketemp;
+                                device.BakeTemp = (int)set[0].Baketemp;
 
                                 _viewmodel.StepInterpolationSMD4 = set[0].StepInterpolationSMD4;
-                                _viewmodel.SelectedDevices[0].StepInterpolationSMD4 = (bool)set[0].StepInterpolationSMD4;
+                                device.StepInterpolationSMD4 = (bool)set[0].StepInterpolationSMD4;
 
                                 _viewmodel.StepEdgeSMD4 = set[0].StepEdgeSMD4;
-                                _viewmodel.SelectedDevices[0].StepEdgeSMD4 = (Equipment.SMD4Api.StepDirectionEdge)set[0].StepEdgeSMD4;
+                                device.StepEdgeSMD4 = (Equipment.SMD4Api.StepDirectionEdge)set[0].StepEdgeSMD4;
 
                                 _viewmodel.BoostEnableSMD4 = set[0].BoostEnableSMD4;
-                                _viewmodel.SelectedDevices[0].BoostEnableSMD4 = (bool)set[0].BoostEnableSMD4;
+                                device.BoostEnableSMD4 = (bool)set[0].BoostEnableSMD4;
 
                                 _viewmodel.RSModeSMD4 = set[0].RSModeSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsSerialRsMode = (Equipment.SMD4Api.SerialMode)set[0].RSModeSMD4;
+                                device.Smd4ComsSerialRsMode = (Equipment.SMD4Api.SerialMode)set[0].RSModeSMD4;
 
                                 _viewmodel.LimitStopModeSMD4 = set[0].LimitStopModeSMD4;
-                                _viewmodel.SelectedDevices[0].LimitStopModeSMD4 = (Equipment.SMD4Api.LimitStopMode)set[0].LimitStopModeSMD4;
+                                device.LimitStopModeSMD4 = (Equipment.SMD4Api.LimitStopMode)set[0].LimitStopModeSMD4;
 
                                 _viewmodel.DeviceModeSMD4 = set[0].DeviceModeSMD4.Value;
 
                                 _viewmodel.SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode;
-                                _viewmodel.SelectedDevices[0].SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode.Value;
+                                device.SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode.Value;
 
                                 _viewmodel.JoystickEnable = set[0].JoystickAutoSelect;
-                                _viewmodel.SelectedDevices[0].JoystickEnable = (bool)set[0].JoystickAutoSelect;
+                                device.JoystickEnable = (bool)set[0].JoystickAutoSelect;
 
                                 _viewmodel.UseExternal = set[0].UseExternal;
-                                _viewmodel.SelectedDevices[0].UseExternal = (bool)set[0].UseExternal;
+                                device.UseExternal = (bool)set[0].UseExternal;
 
                                 _viewmodel.RunCurrent = set[0].RunCurrent;
-                                _viewmodel.SelectedDevices[0].RunCurrent = (double)set[0].RunCurrent;
+                                device.RunCurrent = (double)set[0].RunCurrent;
 
                                 _viewmodel.HoldCurrent = set[0].HoldCurrent;
-                                _viewmodel.SelectedDevices[0].HoldCurrent = (double)set[0].HoldCurrent;
+                                device.HoldCurrent = (double)set[0].HoldCurrent;
 
                                 _viewmodel.AccelerationCurrent = set[0].AccelerationCurrent;
-                                _viewmodel.SelectedDevices[0].AccelerationCurrent = (double)set[0].AccelerationCurrent;
+                                device.AccelerationCurrent = (double)set[0].AccelerationCurrent;
 
                                 _viewmodel.CurrentReductionDelay = set[0].CurrentReductionDelay;
-                                _viewmodel.SelectedDevices[0].CurrentReductionDelay = (double)set[0].CurrentReductionDelay;
+                                device.CurrentReductionDelay = (double)set[0].CurrentReductionDelay;
 
                                 _viewmodel.PowerDownDelay = set[0].PowerDownDelay;
-                                _viewmodel.SelectedDevices[0].PowerDownDelay = (double)set[0].PowerDownDelay;
+                                device.PowerDownDelay = (double)set[0].PowerDownDelay;
 
                                 _viewmodel.FreewheelSMD4 = set[0].FreewheelSMD4;
-                                _viewmodel.SelectedDevices[0].FreewheelSMD4 = (Equipment.SMD4Api.Freewheel)set[0].FreewheelSMD4;
+                                device.FreewheelSMD4 = (Equipment.SMD4Api.Freewheel)set[0].FreewheelSMD4;
 
                                 _viewmodel.TemperatureSensorSMD4 = set[0].TemperatureSensorSMD4;
-                                _viewmodel.SelectedDevices[0].TemperatureSensorSMD4 = (Equipment.SMD4Api.TemperatureSensorType)set[0].TemperatureSensorSMD4;
+                                device.TemperatureSensorSMD4 = (Equipment.SMD4Api.TemperatureSensorType)set[0].TemperatureSensorSMD4;
 
                                 _viewmodel.AccelerationTime = set[0].AccelerationTime;
-                                _viewmodel.SelectedDevices[0].AccelerationTime = (double)set[0].AccelerationTime;
+                                device.AccelerationTime = (double)set[0].AccelerationTime;
 
                                 _viewmodel.DecelerationTime = set[0].DecelerationTime;
-                                _viewmodel.SelectedDevices[0].DecelerationTime = (double)set[0].DecelerationTime;
+                                device.DecelerationTime = (double)set[0].DecelerationTime;
 
                                 _viewmodel.StartFrequency = set[0].StartFrequency;
-                                _viewmodel.SelectedDevices[0].StartFrequency = (double)set[0].StartFrequency;
+                                device.StartFrequency = (double)set[0].StartFrequency;
 
                                 _viewmodel.Acceleration = set[0].Acceleration;
-                                _viewmodel.SelectedDevices[0].Acceleration = (double)set[0].Acceleration;
+                                device.Acceleration = (double)set[0].Acceleration;
 
                                 _viewmodel.StepFrequency = set[0].StepFrequency;
-                                _viewmodel.SelectedDevices[0].StepFrequency = (double)set[0].StepFrequency;
+                                device.StepFrequency = (double)set[0].StepFrequency;
 
                                 _viewmodel.Deceleration = set[0].Deceleration;
-                                _viewmodel.SelectedDevices[0].Deceleration = (double)set[0].Deceleration;
+                                device.Deceleration = (double)set[0].Deceleration;
 
                                 _viewmodel.StopFrequency = set[0].StopFrequency;
-                                _viewmodel.SelectedDevices[0].StopFrequency = (double)set[0].StopFrequency;
+                                device.StopFrequency = (double)set[0].StopFrequency;
 
                                 _viewmodel.WaitTime = set[0].WaitTime;
-                                _viewmodel.SelectedDevices[0].WaitTime = (double)set[0].WaitTime;
+                                device.WaitTime = (double)set[0].WaitTime;
 
                                 _viewmodel.FullStepTransition = set[0].FullStepTransition;
-                                _viewmodel.SelectedDevices[0].FullStepTransition = (double)set[0].FullStepTransition;
+                                device.FullStepTransition = (double)set[0].FullStepTransition;
 
                                 _viewmodel.FullToMicroTransition = set[0].FullToMicroTransition;
-                                _viewmodel.SelectedDevices[0].FullToMicroTransition = (double)set[0].FullToMicroTransition;
+                                device.FullToMicroTransition = (double)set[0].FullToMicroTransition;
 
                                 _viewmodel.MicroStepResolutionSMD4 = set[0].MicroStepResolutionSMD4;
-                                _viewmodel.SelectedDevices[0].MicroStepResolutionSMD4 = (Equipment.SMD4Api.MicrostepResolution)set[0].MicroStepResolutionSMD4;
+                                device.MicroStepResolutionSMD4 = (Equipment.SMD4Api.MicrostepResolution)set[0].MicroStepResolutionSMD4;
 
                                 _viewmodel.USBModeSMD4 = set[0].USBModeSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsUsbProtocol = (Equipment.SMD4Api.ComsProtocol)set[0].USBModeSMD4;
+                                device.Smd4ComsUsbProtocol = (Equipment.SMD4Api.ComsProtocol)set[0].USBModeSMD4;
                                 _viewmodel.SERModeSMD4 = set[0].SERModeSMD4;
 
-                                _viewmodel.SelectedDevices[0].Smd4ComsSerialProtocol = (Equipment.SMD4Api.ComsProtocol)set[0].SERModeSMD4;
+                                device.Smd4ComsSerialProtocol = (Equipment.SMD4Api.ComsProtocol)set[0].SERModeSMD4;
 
                                 _viewmodel.ETHModeSMD4 = set[0].ETHModeSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsNetProtocol =(Equipment.SMD4Api.ComsProtocol)set[0].ETHModeSMD4;
+                                device.Smd4ComsNetProtocol =(Equipment.SMD4Api.ComsProtocol)set[0].ETHModeSMD4;
 
                                 _viewmodel.SlaveAddressSMD4 = set[0].SlaveAddressSMD4.Value;
-                                _viewmodel.SelectedDevices[0].Smd4ComsSerialSlaveAddress = set[0].SlaveAddressSMD4.Value;
+                                device.Smd4ComsSerialSlaveAddress = set[0].SlaveAddressSMD4.Value;
 
                                 _viewmodel.BaudRateSMD4 = set[0].BaudRateSMD4;
-                                _viewmodel.SelectedDevices[0].Smd4ComsSerialBaud = set[0].BaudRateSMD4.Value;
+                                device.Smd4ComsSerialBaud = set[0].BaudRateSMD4.Value;
 
                                 _viewmodel.importing = false;
                             }
@@ -174,6 +174,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
                             {
                                 _viewmodel.DeviceName = set[0].DeviceName;
                                 _viewmodel.DeviceJoyStickMode = set[0].DeviceJoystickMode;
+                                // files exported before the mode was written have none
+                                if (set[0].Smd3Mode != null) _viewmodel.DeviceMode = set[0].Smd3Mode;
 
                                 _viewmodel.JoystickEnable = set[0].JoystickAutoSelect;
                                 _viewmodel.UseExternal = set[0].UseExternal;
