@@ -29,6 +29,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         public CubeProgApi cubeProgApi;
         private ObservableCollection<FirmwareDeviceModel> devices;
         private string fileName;
+        public string FilePath;
         private string iconPath = "";
         public DispatcherTimer logTimer;
         public MainWindowViewModel mainWindowViewModel;

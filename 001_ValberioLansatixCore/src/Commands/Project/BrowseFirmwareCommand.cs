@@ -28,9 +28,16 @@ namespace Valberio.Lansatix.Core.Commands.Project
             if (ofd1.ShowDialog() == DialogResult.OK)
             {
                     _viewmodel.FileName = Path.GetFileName(ofd1.FileName);
+                    _viewmodel.FilePath = ofd1.FileName;
                     if (Path.GetExtension(ofd1.FileName) == ".hex")
                     {
                         _viewmodel.CorrectFile = true;
+                        // the chosen file can be written to any listed device, update found or not
+                        foreach (var model in _viewmodel.Devices)
+                        {
+                            model.ButtonEnabled = true;
+                            model.ButtonMessage = "Update";
+                        }
                     }
                     else
                     {

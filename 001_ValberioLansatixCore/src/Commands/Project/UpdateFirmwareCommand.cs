@@ -53,6 +53,9 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
         private void _viewmodel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // every attempt, whatever its outcome, ends by setting NotUpdating
+            if (e.PropertyName == "NotUpdating" && _viewmodel.NotUpdating)
+                SetBusyUpdatingFlag(false);
             OnCanExecuteChanged();
         }
             
@@ -65,15 +68,27 @@ namespace Valberio.Lansatix.Core.Commands.Project
         {
             SetBusyUpdatingFlag(true);
             // This find the firmware device model for which the button was clicked.
+            model = null;
             foreach(var device in _viewmodel.Devices)
             {
-                if(device.Device.Device.Metadata.Serial == parameter.ToString())
+                if(device.Device.Device.Metadata.Serial == parameter?.ToString())
                 {
                     model = device;
                     type = device.Device.DeviceType;
                 }
             }
-            if (model.needsUpdate)
+            if (model == null)
+            {
+                SetBusyUpdatingFlag(false);
+            }
+            else if (_viewmodel.CorrectFile)
+            {
+                // A .hex chosen with Browse is written as it is, instead of the download.
+                _viewmodel.NotUpdating = false;
+                tempPath = _viewmodel.FilePath;
+                Flash();
+            }
+            else if (model.needsUpdate)
             {
                 if (type == CandidatesViewModel.ControllerType.SMD4)
                 {
@@ -175,7 +190,11 @@ namespace Valberio.Lansatix.Core.Commands.Project
             catch (Exception)
             {
             }
+            Flash();
+        }
 
+        private void Flash()
+        {
             bool deviceWithObsoleteDriverPresentBeforeWeStarted = DeviceWithObsoleteDriverExists();
 
             //the next if, else statements are for switching the product into bootloader mode.
@@ -297,6 +316,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                             model.ButtonMessage = "Retry";
                             _viewmodel.NotUpdating = true;
                         });
+                        return;
                     }
                     else
                     {
@@ -314,6 +334,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                             model.ButtonMessage = "Retry";
                             _viewmodel.NotUpdating = true;
                         });
+                        return;
                     }
                     if (_viewmodel.cubeProgApi.Execute(0x08000000) != 0)
                     {
