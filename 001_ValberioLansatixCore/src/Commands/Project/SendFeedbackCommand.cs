@@ -84,7 +84,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             var smdList4 = new List<settingsSMD4>();
 
             foreach (var smd in viewModel.mainWindow.ProjectViewModel.Dvm.StepMotors)
-                if (smd.Resource.StartsWith("SMD4") == false)
+                if (smd.Device.smdController != null)
                     smdList3.Add(new settings
                     {
                         DeviceName = smd.Device.Name,
@@ -124,7 +124,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                         LimitStopMode = smd.LimitStopMode
                     });
 
-                else
+                else if (smd.Device.smd4Controller != null)
                     smdList4.Add(new settingsSMD4
                     {
                         DeviceName = smd.Device.Name,
