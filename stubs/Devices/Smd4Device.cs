@@ -64,6 +64,7 @@ namespace Devices
                     return "SMD4";
                 case "ST":
                 case "BOOT":
+                case "ENCRSTZ":
                     return null;
                 case "PABS":
                     return Format(position);
@@ -130,6 +131,13 @@ namespace Devices
                     return null;
                 case "LOAD":
                     values = new Dictionary<string, string>(stored);
+                    return null;
+                case "RESET": // a restart: motion stops, faults clear, the stored settings come back
+                    values = new Dictionary<string, string>(stored);
+                    moveRequests = 0;
+                    velocity = 0;
+                    baking = false;
+                    errors = 0;
                     return null;
                 case "FACTORY":
                     values = Factory();

@@ -354,7 +354,7 @@ namespace Valberio.Lansatix.Core.Scripting
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
-                    if (device.Smd4Mode != Equipment.SMD4Api.Mode.LIMITED)
+                    if (device.Smd4Mode != Equipment.SMD4Api.Mode.StepDirection)
                         throw new ArgumentException(device.DisplayName + " ERR -6 Not possibile in mode");
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>

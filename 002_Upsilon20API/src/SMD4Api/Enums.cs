@@ -39,13 +39,7 @@ namespace Valberio.Equipment.SMD4Api
         [Description("Bake")] Bake = 3,
         [Description("Step and direction")] StepDirection = 4,
         [Description("S/D triggered")] Triggered = 5,
-        [Description("Continuous")] Continuous = 6,
-        [Description("Idle")] Idle = 7,
-        [Description("Halt")] Halt = 8,
-        [Description("Accumulator")] Accumulator = 9,
-        [Description("Step")] Step = 10,
-        [Description("Motion control subfunction")] MotionControlSubfunction = 11,
-        [Description("Limited")] LIMITED = 12
+        [Description("Continuous")] Continuous = 6
     };
 
     [TypeConverter(typeof(MyDescriptionConverter))]
