@@ -178,7 +178,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             string rnd = Path.GetRandomFileName();
             if (script.Name == null)
             {
-                Name = rnd.Substring(0, Math.Min(rnd.Length, 10)) + ".js";
+                Name = rnd.Substring(0, Math.Min(rnd.Length, 10));
             }
             if (script.breakPoints == null)
                 script.breakPoints = new List<BreakPoint>();
