@@ -17,7 +17,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -80,7 +80,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -152,7 +152,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -192,7 +192,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -232,7 +232,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -273,7 +273,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -313,7 +313,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -353,7 +353,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -394,7 +394,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -475,7 +475,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -515,7 +515,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -556,7 +556,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -596,7 +596,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -636,7 +636,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -676,7 +676,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (int i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>

@@ -158,7 +158,7 @@ namespace Valberio.Lansatix.Core.Scripting
             string[] res = new string[selectedDevice.Count()];
             for (var i=0;i<res.Count();i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -221,7 +221,7 @@ namespace Valberio.Lansatix.Core.Scripting
             double[] res = new double[selectedDevice.Count()];
             for (var i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -283,7 +283,7 @@ namespace Valberio.Lansatix.Core.Scripting
             double[] res = new double[selectedDevice.Count()];
             for (var i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -346,7 +346,7 @@ namespace Valberio.Lansatix.Core.Scripting
             double[] res = new double[selectedDevice.Count()];
             for (var i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -409,7 +409,7 @@ namespace Valberio.Lansatix.Core.Scripting
             double[] res = new double[selectedDevice.Count()];
             for (var i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -471,7 +471,7 @@ namespace Valberio.Lansatix.Core.Scripting
             double[] res = new double[selectedDevice.Count()];
             for (var i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>
@@ -693,7 +693,7 @@ namespace Valberio.Lansatix.Core.Scripting
             bool[] res = new bool[selectedDevice.Count()];
             for (var i = 0; i < res.Count(); i++)
             {
-                if (_devices[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
+                if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
                     selectedDevice[i].smdService.Enqueue(() =>

@@ -471,6 +471,17 @@ namespace Valberio.Lansatix.Core.Scripting
             engine.SetValue("Gateway", new Action<string>(smd.Gateway));                                                           // Gateway(string gateway)
             engine.SetValue("Gateway", new Func<string[]>(smd.Gateway));                                                            // Gateway()
             engine.SetValue("MAC", new Func<string[]>(smd.MAC));                                                              // MAC()
+
+            // A setter and its getter above share one global name, so the later SetValue replaced the earlier one.
+            // Such a global becomes smd's own method bound to smd: Jint picks the overload by the arguments, as for smd.X(…).
+            var api = engine.GetValue("smd");
+            foreach (var name in typeof(ScriptingApi).GetMethods().GroupBy(m => m.Name).Where(g => g.Count() > 1 && g.Any(m => m.GetParameters().Length == 0)).Select(g => g.Key))
+            {
+                if (!engine.Global.HasProperty(name))
+                    continue;
+                var method = engine.GetValue(api, name);
+                engine.SetValue(name, engine.GetValue(method, "bind").Invoke(method, new[] { api }));
+            }
         }
 
         public void StepInto()
