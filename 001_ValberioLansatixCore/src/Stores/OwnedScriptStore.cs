@@ -89,12 +89,15 @@ namespace Valberio.Lansatix.Core.Stores
 
         public void DuplicateScript(ProjectModel model, ObservableCollection<ScriptViewModel> scritps)
         {
+            // A copy gets the first free name of Name1, Name2 and so on, and no file until it is saved.
             foreach (var s in scritps)
             {
+                var num = 1;
+                while (model.Scripts.Any(x => x.Name == s.script.Name + num))
+                    num++;
                 model.Scripts.Add(new ScriptModel()
                 {
-                    Name = s.Name.Replace(".js", ""),
-                    Path = s.script.Path,
+                    Name = s.script.Name + num,
                     Content = s.script.Content,
                     ModifiedContent = s.script.ModifiedContent
                 });
@@ -178,11 +181,25 @@ namespace Valberio.Lansatix.Core.Stores
         }
 
         /// <summary>
-        /// Delegates to SaveScript, so a dialog appears only for scripts that have no file on disk.
+        /// Asks for a file for each script, even one that has a file already; the script is saved there
+        /// and keeps that path. Cancelling returns at once, as in SaveScript.
         /// </summary>
         public void SaveScriptAs(ObservableCollection<ScriptViewModel> scripts)
         {
-            SaveScript(scripts);
+            foreach (var scriptViewModel in scripts)
+            {
+                var saveFile = new SaveFileDialog
+                {
+                    Filter = "JavaScript (*.js)| *.js| All files (*.*) | *.*",
+                    FileName = scriptViewModel.script.Name
+                };
+                if (saveFile.ShowDialog() != DialogResult.OK)
+                    return;
+                scriptViewModel.script.Path = Path.GetFullPath(saveFile.FileName);
+                scriptViewModel.Modified = false;
+                scriptViewModel.script.Content = scriptViewModel.script.ModifiedContent;
+                File.WriteAllText(scriptViewModel.script.Path, scriptViewModel.script.Content);
+            }
         }
 
         /// <summary>

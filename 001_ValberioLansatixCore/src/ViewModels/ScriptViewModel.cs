@@ -101,6 +101,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 Scripts.Add(new ScriptViewModel(script, this, _ownedScriptStore));
             }
+            Selected.Clear();
             if(Scripts.Count > 0) 
                 Selected.Add(Scripts[Scripts.Count - 1]);
             OnPropertyChanged(nameof(Scripts));
