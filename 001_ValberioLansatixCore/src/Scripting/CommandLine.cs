@@ -5,6 +5,7 @@
  * thread. The object must therefore be created on the UI thread.
  */
 using System;
+using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
@@ -57,6 +58,13 @@ namespace Valberio.Lansatix.Core.Scripting
                     break;
             }
             if ((DateTime.Now - previousTime).TotalMilliseconds <= 50) return;
+            // With LinePrefix on, a line starts with the time in the TimeSig format (or the line's number), after any leading line breaks.
+            var message = log.Message;
+            if (scriptingViewModel.LinePrefix)
+            {
+                var text = message.TrimStart('\r', '\n');
+                message = message.Substring(0, message.Length - text.Length) + "[" + Stamp() + "] " + text;
+            }
             synchronizationContext.Post(o =>
             {
                 // The first, empty range resets the formatting at the end of the document to black
@@ -70,13 +78,26 @@ namespace Valberio.Lansatix.Core.Scripting
                 textRange.ApplyPropertyValue(TextElement.BackgroundProperty, Brushes.Transparent);
                 TextRange textRange2 = new TextRange(CommandOutput.Document.ContentEnd, CommandOutput.Document.ContentEnd)
                 {
-                    Text = log.Message + "\r"
+                    Text = message + "\r"
                 };
                 textRange2.ApplyPropertyValue(TextElement.ForegroundProperty, color);
                 textRange2.ApplyPropertyValue(TextElement.BackgroundProperty, Brushes.Transparent);
                 CommandOutput.ScrollToEnd();
             }, CommandOutput);
 
+        }
+
+        private string Stamp()
+        {
+            var now = DateTime.Now;
+            switch (scriptingViewModel.TimeSig)
+            {
+                case 0: return now.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                case 1: return now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
+                case 2: return now.ToString("hh.mm.ss.ffffff", CultureInfo.InvariantCulture);
+                case 3: return DateTimeOffset.Now.ToUnixTimeSeconds().ToString();
+                default: return (++i).ToString();
+            }
         }
 
         /// <summary>
