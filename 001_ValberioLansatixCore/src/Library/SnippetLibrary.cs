@@ -33,8 +33,8 @@ namespace Valberio.Lansatix.Core.Library
         public SnippetLibrary()
         {
             WhileLoop = new string[] { "while(/* condition */)", "\r\n", "{", "\r\n", "\r\n", "}" };
-            ForLoop = new string[] {"for(int i = 0; i< /* condition */; i++)", "\r\n", "{", "\r\n", "\r\n", "}" };
-            Foreach = new string[] { "foreach(var item in /* collection */)", "\r\n", "{", "\r\n", "\r\n", "}" };
+            ForLoop = new string[] {"for(var i = 0; i< /* condition */; i++)", "\r\n", "{", "\r\n", "\r\n", "}" };
+            Foreach = new string[] { "/* collection */.forEach(function(item)", "\r\n", "{", "\r\n", "\r\n", "});" };
             If = new string[] { "if(/* condition */)", "\r\n", "{", "\r\n", "\r\n", "}" };
             Ifelse = new string[] { "if(/* condition */)", "\r\n", "{", "\r\n", "\r\n", "}", "\r\n", "else", "\r\n", "{", "\r\n", "\r\n", "}" };
             Switch = new string[] { "switch(/* switch_on */)", "\r\n", "{", "\r\n", "case\"\":\r\n", "break;\r\n", "\r\n", "default:\r\n", "break;", "\r\n", "}", "\r\n" };

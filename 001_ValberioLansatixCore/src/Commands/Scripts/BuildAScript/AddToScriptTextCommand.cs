@@ -173,7 +173,7 @@ namespace Valberio.Lansatix.Core.Commands.Scripts.BuildAScript
 				case "Temperature - ":
 					if (Int32.TryParse(d, out var _))
 					{
-						_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.MotorTemperature(" + d + ")");
+						_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.BakeTemperature(" + d + ")");
 					}
 					else
 					{
@@ -224,6 +224,9 @@ namespace Valberio.Lansatix.Core.Commands.Scripts.BuildAScript
 						Mk_MessageBox.Show("The number must be an integer, for example 3.");
 					}
 
+					break;
+				case "Start Home - ":
+					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.StartHome(" + "\"" + d + "\"" + ")");
 					break;
 				case "IP Address - ":
 					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.IP(" + "\"" + d + "\"" + ")");
