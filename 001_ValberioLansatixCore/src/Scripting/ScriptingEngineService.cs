@@ -245,6 +245,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 try
                 {
                     State = EngineState.Running;
+                    ScriptLine = 0; // no line of an earlier run is blamed for an error found before the first statement (a syntax error)
                     engine.SetValue("smd", smd);
                     engine.SetValue("Math", engine.Math);
                     engine.Execute(script);
@@ -254,8 +255,9 @@ namespace Valberio.Lansatix.Core.Scripting
                     State = EngineState.Idle;
 
                 }
-                catch (ScriptStoppedException)
+                catch (Exception ex) when (ex is ScriptStoppedException || ex.InnerException is ScriptStoppedException)
                 {
+                    // A stop seen inside an API call (e.g. a delay) reaches here wrapped by the reflection call
                     Log(new EventLogEntry(Level.Output, "❌ Script was stopped"));
                     State = EngineState.Idle;
 

@@ -23,7 +23,7 @@ namespace Valberio.Lansatix.Core.Commands.Scripts
 
         public override bool CanExecute(object parameter)
         {
-            return _viewModel.State == ScriptingEngineService.EngineState.Paused;
+            return _viewModel.State == ScriptingEngineService.EngineState.Paused || _viewModel.State == ScriptingEngineService.EngineState.BreakpointHit;
         }
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
