@@ -252,36 +252,13 @@ namespace Valberio.Equipment.SMD4Api
     /// <summary>
     /// Keeps moves between two positions; mnemonics ROM*.
     /// </summary>
-    public class RangeOfMotionLimiterSettings
+    public class RangeOfMotionLimiterSettings : MotionGuardSettings
     {
-        protected ParameterClass<MotionControlSubfunctionBehaviourOption> behaviour;
-        protected ParameterClass<double> valueOne, valueTwo;
         protected ParameterClass<bool> enableForJoystickAndSdeTriggered;
 
-        internal RangeOfMotionLimiterSettings(SendReceiveCallback s)
+        internal RangeOfMotionLimiterSettings(SendReceiveCallback s) : base(s, "ROM")
         {
-            behaviour = Parameter.Enum<MotionControlSubfunctionBehaviourOption>(s, "ROMB");
-            valueOne = Parameter.Double(s, "ROM1");
-            valueTwo = Parameter.Double(s, "ROM2");
             enableForJoystickAndSdeTriggered = Parameter.Bool(s, "ROMJ");
-        }
-
-        public MotionControlSubfunctionBehaviourOption Behaviour
-        {
-            get { return behaviour.Read(); }
-            set { behaviour.Write(value); }
-        }
-
-        public double ValueOne
-        {
-            get { return valueOne.Read(); }
-            set { valueOne.Write(value); }
-        }
-
-        public double ValueTwo
-        {
-            get { return valueTwo.Read(); }
-            set { valueTwo.Write(value); }
         }
 
         public bool EnableForJoystickAndSdeTriggered
@@ -299,11 +276,11 @@ namespace Valberio.Equipment.SMD4Api
         protected ParameterClass<MotionControlSubfunctionBehaviourOption> behaviour;
         protected ParameterClass<double> valueOne, valueTwo;
 
-        internal MotionGuardSettings(SendReceiveCallback s)
+        internal MotionGuardSettings(SendReceiveCallback s, string prefix = "MG")
         {
-            behaviour = Parameter.Enum<MotionControlSubfunctionBehaviourOption>(s, "MGB");
-            valueOne = Parameter.Double(s, "MG1");
-            valueTwo = Parameter.Double(s, "MG2");
+            behaviour = Parameter.Enum<MotionControlSubfunctionBehaviourOption>(s, prefix + "B");
+            valueOne = Parameter.Double(s, prefix + "1");
+            valueTwo = Parameter.Double(s, prefix + "2");
         }
 
         public MotionControlSubfunctionBehaviourOption Behaviour

@@ -48,98 +48,69 @@ namespace Valberio.Lansatix.Wpf.View
 
         private void DeviceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_syncingDevices || Project == null)
-            {
-                return;
-            }
-            _syncingDevices = true;
-            try
-            {
-                foreach (DeviceBaseClassViewModel device in e.RemovedItems)
-                {
-                    Project.Dvm.SelectedStepMotors.Remove(device);
-                }
-                foreach (DeviceBaseClassViewModel device in e.AddedItems)
-                {
-                    if (!Project.Dvm.SelectedStepMotors.Contains(device))
-                    {
-                        Project.Dvm.SelectedStepMotors.Add(device);
-                    }
-                }
-            }
-            finally
-            {
-                _syncingDevices = false;
-            }
+            CopySelection(e, Project?.Dvm.SelectedStepMotors, ref _syncingDevices);
         }
 
         private void ScriptList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_syncingScripts || Project == null)
+            CopySelection(e, Project?.Svm.Selected, ref _syncingScripts);
+        }
+
+        private void SelectedDevices_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ShowSelection(deviceList, (IList)sender, ref _syncingDevices);
+        }
+
+        private void SelectedScripts_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ShowSelection(scriptList, (IList)sender, ref _syncingScripts);
+        }
+
+        private static void CopySelection(SelectionChangedEventArgs e, IList selected, ref bool syncing)
+        {
+            if (syncing || selected == null)
             {
                 return;
             }
-            _syncingScripts = true;
+            syncing = true;
             try
             {
-                foreach (ScriptViewModel script in e.RemovedItems)
+                foreach (var item in e.RemovedItems)
                 {
-                    Project.Svm.Selected.Remove(script);
+                    selected.Remove(item);
                 }
-                foreach (ScriptViewModel script in e.AddedItems)
+                foreach (var item in e.AddedItems)
                 {
-                    if (!Project.Svm.Selected.Contains(script))
+                    if (!selected.Contains(item))
                     {
-                        Project.Svm.Selected.Add(script);
+                        selected.Add(item);
                     }
                 }
             }
             finally
             {
-                _syncingScripts = false;
+                syncing = false;
             }
         }
 
-        private void SelectedDevices_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private static void ShowSelection(ListBox list, IList selected, ref bool syncing)
         {
-            if (_syncingDevices)
+            if (syncing)
             {
                 return;
             }
-            _syncingDevices = true;
+            syncing = true;
             try
             {
-                ShowSelection(deviceList, (IList)sender);
+                list.SelectedItems.Clear();
+                foreach (var item in selected)
+                {
+                    list.SelectedItems.Add(item);
+                }
             }
             finally
             {
-                _syncingDevices = false;
-            }
-        }
-
-        private void SelectedScripts_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (_syncingScripts)
-            {
-                return;
-            }
-            _syncingScripts = true;
-            try
-            {
-                ShowSelection(scriptList, (IList)sender);
-            }
-            finally
-            {
-                _syncingScripts = false;
-            }
-        }
-
-        private static void ShowSelection(ListBox list, IList selected)
-        {
-            list.SelectedItems.Clear();
-            foreach (var item in selected)
-            {
-                list.SelectedItems.Add(item);
+                syncing = false;
             }
         }
 
