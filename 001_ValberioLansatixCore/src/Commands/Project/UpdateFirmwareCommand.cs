@@ -175,6 +175,14 @@ namespace Valberio.Lansatix.Core.Commands.Project
             {
                 return;
             }
+            if (e.Error != null)
+            {
+                model.Details = "Upgrade Failed";
+                model.ButtonMessage = "Retry";
+                _viewmodel.NotUpdating = true;
+                ShowUpgradeFailedMessage();
+                return;
+            }
             try
             {
                 ContentDisposition disposition = null;
