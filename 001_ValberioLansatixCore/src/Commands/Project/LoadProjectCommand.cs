@@ -111,7 +111,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
             return project;
         }
 
-        //Creates the device's view model as the add-device commands do; a device that doesn't connect is still added,
+        //Creates the device's view model as the add-device commands do (the NGC3 and SMD210 models come back without
+        //a controller); a device that doesn't connect is still added,
         //and its connection timer shows it disconnected and tries again.
         private void AddDevice(DeviceModel device)
         {
@@ -127,9 +128,11 @@ namespace Valberio.Lansatix.Core.Commands.Project
                     viewModel = new SMD3ViewModel(device, _viewmodel.Dvm, _deviceStore, _viewmodel.WorkspacesViewModel, dummy ? ControllerType.DummySMD3 : ControllerType.SMD3);
                     break;
                 case NGC3Model _:
+                    if (!dummy) device.ngc3controller = new SMD3API.NGC3();
                     viewModel = new NGC3ViewModel(device, _viewmodel.Dvm, _deviceStore, dummy ? ControllerType.DummyNGC3 : ControllerType.NGC3);
                     break;
                 default:
+                    if (!dummy) device.smd210Controller = new SMD210API.SMD210();
                     viewModel = new SMD210ViewModel(device, _viewmodel.Dvm, _deviceStore, dummy ? ControllerType.DummySMD210 : ControllerType.SMD210);
                     break;
             }
