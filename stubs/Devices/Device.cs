@@ -1,6 +1,7 @@
 // Stand-in device base (not a device): the serial settings a device's API opens its port with, and the line
 // exchange every stand-in shares: each request line gets zero or more reply lines computed from the device's state.
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Runtime.InteropServices;
@@ -39,6 +40,13 @@ namespace Devices
                     stream.Write(bytes, 0, bytes.Length);
                 }
         }
+
+        protected static bool InRange(string arg, double min, double max) =>
+            double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) && v >= min && v <= max;
+
+        protected static double Number(string text) => double.Parse(text, CultureInfo.InvariantCulture);
+
+        protected static string Format(double value) => value.ToString(CultureInfo.InvariantCulture);
 
         private static string ReadLine(Stream stream)
         {

@@ -3,7 +3,6 @@
 // stored values. A move ends at its target by the next request; a velocity move runs until a stop.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
 
@@ -124,12 +123,5 @@ namespace Devices
             errors != 0 ? "ERR -7 Not possible when motor disabled" : values["MODE"] != "2" ? "ERR -6 Not possible in mode" : null;
 
         private static bool Res(string arg) => new[] { "8", "16", "32", "64", "128", "256" }.Contains(arg);
-
-        private static bool InRange(string arg, double min, double max) =>
-            double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) && v >= min && v <= max;
-
-        private static double Number(string text) => double.Parse(text, CultureInfo.InvariantCulture);
-
-        private static string Format(double value) => value.ToString(CultureInfo.InvariantCulture);
     }
 }

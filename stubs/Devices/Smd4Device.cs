@@ -15,7 +15,7 @@ namespace Devices
     {
         // name minimum maximum factory-value [r = read only]; s as minimum = text
         private const string Table =
-            "NAME s 0 SMD4|SER s 0 SMD4-00042 r|VER s 0 24064.17 r|MODE 0 12 1|UNITS 0 2 0|OVRSTEP 0 1 0|EXTEN 0 1 0|" +
+            "NAME s 0 SMD4|SER s 0 SMD4-00042 r|VER s 0 24064.17 r|MODE 0 6 1|UNITS 0 2 0|OVRSTEP 0 1 0|EXTEN 0 1 0|" +
             "IR 0 1.044 0.5|IH 0 1.044 0.2|IA 0 1.044 1|CRDEL 0 0.327 0.01|PDDEL 0 5 1|FW 0 2 0|TSEL 0 1 0|TMOT 0 0 25 r|" +
             "FSTART 1 700 10|ACC 1 15000 1000|FSTEP 1.0198 15000 1000|DEC 1 15000 1000|FSTOP 1 700 10|WAIT 0 2.7 0.1|" +
             "THIGH 0 15000 100|RES 8 256 256|L 0 1 0|LPE 0 1 0|LNE 0 1 0|LPP 0 1 0|LNP 0 1 0|LSM 0 1 0|TBAKE 50 200 100|" +
@@ -162,12 +162,5 @@ namespace Devices
 
         private string Refused() =>
             errors != 0 ? "ERR -1 Not possible with a fault" : values["MODE"] != ModeNormal.ToString() ? "ERR -1 Not possible in mode" : null;
-
-        private static bool InRange(string arg, double min, double max) =>
-            double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) && v >= min && v <= max;
-
-        private static double Number(string text) => double.Parse(text, CultureInfo.InvariantCulture);
-
-        private static string Format(double value) => value.ToString(CultureInfo.InvariantCulture);
     }
 }
