@@ -39,13 +39,15 @@ namespace Valberio.Lansatix.Core.ViewModels
             try
             {
                 ProjectModel model = new ProjectModel() { Name = "Test_Project", SMD4 = new List<SMD4Model>(), SMD3 = new List<SMD3Model>(), Scripts = new List<ScriptModel>(), NGC3 = new List<NGC3Model>(), SMD210 = new List<SMD210Model>() };
-                ProjectViewModel = new ProjectViewModel(this, model, path);
+                ProjectViewModel = new ProjectViewModel(this, model);
                 WorkspacesViewModel = ProjectViewModel.WorkspacesViewModel;
                 DevicePropertiesViewModel = WorkspacesViewModel.Workspaces.OfType<DevicePropertiesViewModel>().First();
                 ScriptingViewModel = WorkspacesViewModel.Workspaces.OfType<ScriptingViewModel>().First();
                 SMD210WorkspaceViewModel = WorkspacesViewModel.Workspaces.OfType<SMD210WorkspaceViewModel>().First();
                 ImportSettingsCommand = new ImportSettingsCommand(DevicePropertiesViewModel);
                 ExportSettingsCommand = new ExportSettingsCommand(DevicePropertiesViewModel);
+                //Opened once ProjectViewModel is set: loading clears the selections, whose handlers read it.
+                ProjectViewModel.LoadProjectCommand.Execute(path);
 
             }
             catch (Exception e)
