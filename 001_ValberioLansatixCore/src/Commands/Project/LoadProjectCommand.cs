@@ -48,7 +48,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 _viewmodel.AddNewProjectCommand.Execute(null);
                 _viewmodel.Name = project.Name;
                 _viewmodel.projectModel.SettingsName = project.Path;
-                _viewmodel.projectModel.ZipPath = fileName;
+                _viewmodel.projectModel.ZipPath = Path.GetFullPath(fileName);
 
                 //Files saved before NGC3s and SMD210s were kept out of devices hold them in devices as well.
                 foreach (var device in project.devices.Where(d => !(d is NGC3Model || d is SMD210Model)).Concat(project.gauges).Concat(project.smd210s))
@@ -59,6 +59,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 foreach (var script in project.scripts)
                 {
                     _scriptStore.AddNewScript(_viewmodel.projectModel, script.Name, script.Path, script.Content);
+                    if (script.breakPoints != null)
+                        _viewmodel.projectModel.Scripts.Last().breakPoints = script.breakPoints;
                 }
 
                 _viewmodel.Modified = false;
