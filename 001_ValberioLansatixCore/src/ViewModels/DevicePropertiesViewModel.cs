@@ -32,6 +32,10 @@ namespace Valberio.Lansatix.Core.ViewModels
         /// </summary>
         private const double fclk = 0xB71B00;
 
+        /// <summary>
+        /// Set by ImportSettingsCommand while it writes a file's values: linking does not apply
+        /// meanwhile, so each value stays as the file has it.
+        /// </summary>
         public bool importing;
         /// <summary>
         /// Timer thresholds shared between the FullStepTransition and MicroToFullTransition
@@ -1065,7 +1069,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                     // StepFrequency is the view model's shared target speed across the selection,
                     // not this device's own field.
                     dev.Acceleration = (double)(StepFrequency / value);
-                    if (linking == true)
+                    if (linking == true && !importing)
                     {
                         dev.DecelerationTime = (double)value;
                         dev.Deceleration = (double)(StepFrequency / value);
@@ -1159,7 +1163,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         // This assigns the view model's StopFrequency, whose setter loops over the
                         // whole selection and checks each device against its own target speed. A
                         // linked change therefore reaches every device on each pass of this loop.
-                        if (linking == true)
+                        if (linking == true && !importing)
                             StopFrequency = (double)value;
                         dev.StartFrequency = (double)value;
                     }
@@ -1211,7 +1215,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                     // selection. That setter recomputes every device's acceleration as shared
                     // target speed divided by this time, so the rate and time stay consistent.
                     AccelerationTime = (double)(dev.StepFrequency / dev.Acceleration);
-                    if (linking == true)
+                    if (linking == true && !importing)
                     {
                         dev.Deceleration = (double)value;
                         dev.DecelerationTime = (double)(dev.StepFrequency / dev.Deceleration);
@@ -1312,7 +1316,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                     // Setting the view model's DecelerationTime recomputes deceleration on every
                     // selected device from the shared target speed divided by this time.
                     DecelerationTime = (double)(dev.StepFrequency / dev.Deceleration);
-                    if (linking == true)
+                    if (linking == true && !importing)
                     {
                         dev.Acceleration = (double)value;
                         dev.AccelerationTime = dev.StepFrequency / dev.Acceleration;
@@ -1368,7 +1372,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             if (value > fmax)
                                 value = fmax;
                         }
-                        if (linking == true)
+                        if (linking == true && !importing)
                         {
                             // StartFrequency here is the shared value across the selection. When
                             // devices disagree it is null, the comparison is false and start

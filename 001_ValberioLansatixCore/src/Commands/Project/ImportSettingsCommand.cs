@@ -172,6 +172,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
                             foreach (var device in _viewmodel.SelectedDevices)
                             {
+                                _viewmodel.importing = true;
                                 _viewmodel.DeviceName = set[0].DeviceName;
                                 _viewmodel.DeviceJoyStickMode = set[0].DeviceJoystickMode;
                                 // files exported before the mode was written have none
@@ -212,20 +213,18 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.NegativeTag = set[0].NegativeTag;
                                 _viewmodel.BakeTemp = set[0].Baketemp;
 
-                                _viewmodel.importing = true;
-
                                 _viewmodel.StepEdge = set[0].StepEdge;
-
-                                _viewmodel.importing = false;
 
                                 _viewmodel.StepInterpolation = set[0].StepInterpolation;
 
                                 _viewmodel.LimitStopMode = set[0].LimitStopMode;
+                                _viewmodel.importing = false;
                             }
                         }
                     }
                     catch (Exception)
                     {
+                        _viewmodel.importing = false;
                         Controls.Mk_MessageBox.Show("Can't load this configuration file. It may be corrupted or of the wrong type.", Controls.Mk_MessageBox.MessageBoxIcons.Error, "");
                     }
                 }
