@@ -46,6 +46,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                             {
                                 _viewmodel.importing = true;
                                 _viewmodel.DeviceName = set[0].DeviceName;
+                                _viewmodel.DeviceModeSMD4 = set[0].DeviceModeSMD4.Value;
                                 _viewmodel.GlobalLimits = set[0].GlobalLimits;
                                 device.GlobalLimits = (bool)set[0].GlobalLimits;
                                 _viewmodel.LimitPositive = set[0].LimitPositive;
@@ -82,8 +83,6 @@ namespace Valberio.Lansatix.Core.Commands.Project
 
                                 _viewmodel.LimitStopModeSMD4 = set[0].LimitStopModeSMD4;
                                 device.LimitStopModeSMD4 = (Equipment.SMD4Api.LimitStopMode)set[0].LimitStopModeSMD4;
-
-                                _viewmodel.DeviceModeSMD4 = set[0].DeviceModeSMD4.Value;
 
                                 _viewmodel.SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode;
                                 device.SMD4DeviceJoyStickMode = set[0].SMD4DeviceJoyStickMode.Value;
