@@ -180,9 +180,11 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.JoystickEnable = set[0].JoystickAutoSelect;
                                 _viewmodel.UseExternal = set[0].UseExternal;
                                 _viewmodel.RunCurrent = set[0].RunCurrent;
+                                device.RunCurrent = (double)set[0].RunCurrent;
                                 _viewmodel.HoldCurrent = set[0].HoldCurrent;
 
                                 _viewmodel.AccelerationCurrent = set[0].AccelerationCurrent;
+                                device.AccelerationCurrent = (double)set[0].AccelerationCurrent;
                                 _viewmodel.CurrentReductionDelay = set[0].CurrentReductionDelay;
                                 _viewmodel.PowerDownDelay = set[0].PowerDownDelay;
                                 _viewmodel.Freewheel = set[0].Freewheel;
@@ -190,10 +192,15 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.AccelerationTime = set[0].AccelerationTime;
                                 _viewmodel.DecelerationTime = set[0].DecelerationTime;
                                 _viewmodel.StartFrequency = set[0].StartFrequency;
+                                device.StartFrequency = (double)set[0].StartFrequency;
                                 _viewmodel.Acceleration = set[0].Acceleration;
+                                device.Acceleration = (double)set[0].Acceleration;
                                 _viewmodel.StepFrequency = set[0].StepFrequency;
+                                device.StepFrequency = (double)set[0].StepFrequency;
                                 _viewmodel.Deceleration = set[0].Deceleration;
+                                device.Deceleration = (double)set[0].Deceleration;
                                 _viewmodel.StopFrequency = set[0].StopFrequency;
+                                device.StopFrequency = (double)set[0].StopFrequency;
                                 _viewmodel.WaitTime = set[0].WaitTime;
                                 _viewmodel.FullStepTransition = set[0].FullStepTransition;
                                 _viewmodel.FullToMicroTransition = set[0].FullToMicroTransition;
