@@ -42,7 +42,6 @@ namespace Valberio.Lansatix.Core.Commands.Project
             _viewmodel.PropertyChanged +=
                 //this will register for command propertychanged event and execute method onCanEcecuteCompleted 
                 _viewmodel_PropertyChanged;
-            CubeProgApi.OnNewProgressMessage += LogProgress;
             
         }
 
@@ -55,7 +54,11 @@ namespace Valberio.Lansatix.Core.Commands.Project
         {
             // every attempt, whatever its outcome, ends by setting NotUpdating
             if (e.PropertyName == "NotUpdating" && _viewmodel.NotUpdating)
+            {
                 SetBusyUpdatingFlag(false);
+                // only the window that updates follows the programmer's progress, and only while it does
+                CubeProgApi.OnNewProgressMessage -= LogProgress;
+            }
             OnCanExecuteChanged();
         }
             
@@ -240,6 +243,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             Thread.Sleep(5000);
             try
             {
+                CubeProgApi.OnNewProgressMessage += LogProgress;
                 _viewmodel.logTimer.Start();
                 Task.Run(() =>
                 {
