@@ -359,8 +359,11 @@ namespace Valberio.Lansatix.Core.Commands.Project
                         });
                         return;
                     }
-                    _viewmodel.NotUpdating = true;
-                    _viewmodel.logTimer.Stop();
+                    uiDispatcher.Invoke(() =>
+                    {
+                        _viewmodel.NotUpdating = true;
+                        _viewmodel.logTimer.Stop();
+                    });
                 });
             }
             catch (Exception)
