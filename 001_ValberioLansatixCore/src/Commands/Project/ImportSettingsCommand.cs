@@ -191,6 +191,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.TemperatureSensor = set[0].TemperatureSensor;
                                 _viewmodel.AccelerationTime = set[0].AccelerationTime;
                                 _viewmodel.DecelerationTime = set[0].DecelerationTime;
+                                _viewmodel.MicroStepResolution = set[0].MicroStepResolution;
                                 _viewmodel.StartFrequency = set[0].StartFrequency;
                                 device.StartFrequency = (double)set[0].StartFrequency;
                                 _viewmodel.Acceleration = set[0].Acceleration;
@@ -204,7 +205,6 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.WaitTime = set[0].WaitTime;
                                 _viewmodel.FullStepTransition = set[0].FullStepTransition;
                                 _viewmodel.FullToMicroTransition = set[0].FullToMicroTransition;
-                                _viewmodel.MicroStepResolution = set[0].MicroStepResolution;
 
                                 _viewmodel.GlobalLimits = set[0].GlobalLimits;
 
