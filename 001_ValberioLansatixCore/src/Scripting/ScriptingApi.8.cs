@@ -44,13 +44,13 @@ namespace Valberio.Lansatix.Core.Scripting
 
         public void MoveAbsolute(int value)
         {
-            StartMotion(device => Started(device.Device.smd4Controller.MoveAbsoluteAsync(value)), device => device.Device.smdController.MoveAbsolute(value));
+            StartMotion(device => Started(device.Device.smd4Controller.MoveAbsoluteAsync(value)), device => Started(device.Device.smdController.MoveAbsoluteAsync(value)));
             WaitUntilStandby();
         }
 
         public void MoveRelative(int value)
         {
-            StartMotion(device => Started(device.Device.smd4Controller.MoveRelativeAsync(value)), device => device.Device.smdController.MoveRelative(value));
+            StartMotion(device => Started(device.Device.smd4Controller.MoveRelativeAsync(value)), device => Started(device.Device.smdController.MoveRelativeAsync(value)));
             WaitUntilStandby();
         }
 
