@@ -124,7 +124,8 @@ namespace Valberio.Lansatix.Core.Scripting
         }
 
         /// <summary>
-        /// Waits until each selected SMD4/SMD3 reports standby (motor stopped), or the script is stopped.
+        /// Waits until each selected SMD4/SMD3 reports standby (motor stopped), or the script is stopped,
+        /// then has it read the values its widget shows (the position the move ended at among them).
         /// </summary>
         private void WaitUntilStandby()
         {
@@ -138,6 +139,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     Thread.Sleep(100);
                     RefreshFlags(device);
                 }
+                RefreshFlags(device, device.WidgetGetValues);
             }
         }
 
@@ -178,14 +180,14 @@ namespace Valberio.Lansatix.Core.Scripting
         }
 
         /// <summary>
-        /// Has the device read its flags (QueueFlags queues that read) and waits until it is done.
+        /// Has the device read its flags (QueueFlags queues that read), or what queueReads queues, and waits until it is done.
         /// </summary>
-        private void RefreshFlags(DeviceBaseClassViewModel device)
+        private void RefreshFlags(DeviceBaseClassViewModel device, Action queueReads = null)
         {
             scriptCommandInQueue = true;
             device.smdService.Enqueue(() =>
             {
-                device.QueueFlags();
+                (queueReads ?? device.QueueFlags)();
                 device.smdService.Enqueue(() => scriptCommandInQueue = false);
             });
             WaitExecuteInstruction();
