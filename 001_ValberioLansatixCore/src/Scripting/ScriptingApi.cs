@@ -677,7 +677,7 @@ public bool Select(int device)
             {
                 throw new ArgumentException("No devices selected");
             }
-            if (!Enum.IsDefined(typeof(SMD3API.Mode), value))
+            if (selectedDevice.Any(device => !Enum.IsDefined(device.DeviceType == CandidatesViewModel.ControllerType.SMD4 ? typeof(Valberio.Equipment.SMD4Api.Mode) : typeof(SMD3API.Mode), value)))
             {
                 throw new ArgumentException("Value out of range");
             }
