@@ -436,7 +436,7 @@ namespace Valberio.Lansatix.Core.Controls
             var str = lines[place.iLine];
             string result = str.TrimStart();
             int indentCount = (str.Length - result.Length);
-            BreakPoint bp = new BreakPoint(place.iLine, indentCount + 5)
+            BreakPoint bp = new BreakPoint(place.iLine, indentCount)
             {
                 IsGhost = isGhost
             };
