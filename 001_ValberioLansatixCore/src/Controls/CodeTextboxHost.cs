@@ -348,11 +348,7 @@ namespace Valberio.Lansatix.Core.Controls
 
             _innerTextbox.Selection.Start = StoredLine;
 
-            for (int xi = 0; xi < codeLine.Length; xi++)
-            {
-                _innerTextbox.InsertText(codeLine[xi], true);
-            }
-            _innerTextbox.InsertText("\r", true);
+            _innerTextbox.InsertText(string.Concat(codeLine) + "\n", true);
         }
 
         public void PlaceCode(string codeLine) => PlaceCode(new[] { codeLine });
