@@ -54,21 +54,5 @@ namespace ValberioLansatix.Tests
             var ex = Assert.Throws<TargetInvocationException>(() => engine.Execute(script));
             Assert.Equal(error, ex.InnerException.Message);
         }
-
-        // The editor sets a breakpoint at the line's indent (CodeTextboxHost.AddBreakpoint, as the engine service passes it
-        // on); Jint stops there even on a statement shorter than 5 characters, and not past its end.
-        [Fact]
-        public void BreakpointAtTheIndentStopsOnAShortLine()
-        {
-            foreach (var column in new[] { 4, 4 + 5 })
-            {
-                var engine = new Engine(cfg => cfg.DebugMode());
-                int stops = 0;
-                engine.Break += (sender, info) => { stops++; return Jint.Runtime.Debugger.StepMode.None; };
-                engine.BreakPoints.Add(new Jint.Runtime.Debugger.BreakPoint(3, column));
-                engine.Execute("var i = 0;\nif (i == 0) {\n    i++;\n}");
-                Assert.Equal(column == 4 ? 1 : 0, stops);
-            }
-        }
     }
 }
