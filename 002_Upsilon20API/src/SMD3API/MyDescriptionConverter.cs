@@ -1,7 +1,8 @@
 /*
  * Turns enum values into display text: a field with a non-empty Description attribute shows that
  * text, otherwise its name shows, and any target type other than string goes to the base
- * EnumConverter.
+ * EnumConverter. Back from text, a field's Description gives that field; any other text goes to
+ * the base EnumConverter (member names).
  */
 using System;
 using System.ComponentModel;
@@ -34,6 +35,19 @@ namespace SMD3API
                 return string.Empty;
             }
             return base.ConvertTo(context, culture, value, destinationType);
+        }
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            if (value is string text)
+            {
+                foreach (FieldInfo fi in EnumType.GetFields(BindingFlags.Public | BindingFlags.Static))
+                {
+                    DescriptionAttribute[] attributes = ((DescriptionAttribute[])(fi.GetCustomAttributes(typeof(DescriptionAttribute), false)));
+                    if ((attributes.Length > 0) && (attributes[0].Description == text))
+                        return fi.GetValue(null);
+                }
+            }
+            return base.ConvertFrom(context, culture, value);
         }
     }
 }
