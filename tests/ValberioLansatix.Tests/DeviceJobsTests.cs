@@ -37,6 +37,7 @@ namespace ValberioLansatix.Tests
                 Assert.True(smd3.ConnectSerialNumber(port, "12345-678"));
             }
             Assert.ThrowsAny<Exception>(() => smd3.RunCurrent); // the device is gone
+            Assert.False(smd3.PortIsOpen); // what SMD3ViewModel's connection tick reads: Disconnected, and it reconnects
             using (var device = new DeviceStandIn("smd3"))
                 Assert.True(smd3.ConnectSerialNumber(device.Port, "12345-678"));
         }

@@ -1053,7 +1053,8 @@ namespace SMD3API
         }
 
         /// <summary>
-        /// Function to send a command and read a response from the stage
+        /// Function to send a command and read a response from the stage; a transport failure on the retry
+        /// closes the port
         /// </summary>
         /// <param name="mnemonic"></param>
         /// <param name="arguments"></param>
@@ -1104,6 +1105,9 @@ namespace SMD3API
                 }
                 catch (System.Exception e)
                 {
+                    if (i >= 1 && (e is System.IO.IOException || e is TimeoutException))
+                        lock (locker)
+                            _serialPort.Close();//a lost connection shows as a closed port (PortIsOpen false)
                     if (i >= 1)
                         throw e;
                 }
