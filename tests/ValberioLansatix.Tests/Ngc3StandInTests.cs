@@ -14,6 +14,7 @@ namespace ValberioLansatix.Tests
             {
                 var ngc3 = new NGC3();
                 Assert.True(ngc3.Connect(device.Port + " TEXT"));
+                Assert.True(ngc3.Connect(device.Port + " TEXT")); // ConnectCommand on a Disconnected NGC3 whose port stayed open
                 ngc3.SetRemote(true);
                 ngc3.StartIg(1, true);
                 ngc3.SetRelay(Relays.B, true);

@@ -458,6 +458,7 @@ namespace SMD210API
 
                                 try
                                 {
+                                _serialPort.Close();//a port still open from a lost connection cannot be renamed
                                 _serialPort.PortName = resourceValues[0];
 
                                     SerialConnect();

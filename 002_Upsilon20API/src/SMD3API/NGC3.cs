@@ -161,6 +161,7 @@ namespace SMD3API
                             _conection = ConectionType.COM;
                             try
                             {
+                                _serialPort.Close();//a port still open from a lost connection cannot be renamed
                                 _serialPort.PortName = searchStrs[0];
                                 SerialConnect();
                                 return true;
