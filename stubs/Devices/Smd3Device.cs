@@ -63,7 +63,7 @@ namespace Devices
                 case "RUNR":
                 case "RUNH":
                 case "RUNV":
-                    if (Refused() is string refusal)
+                    if (Refused(name) is string refusal)
                         return refusal;
                     if (name == "RUNV")
                         velocity = arg == "-" ? -1 : 1;
@@ -119,8 +119,10 @@ namespace Devices
             return arg == null && param.Length > 4 && param[4] == "d" ? value + "," + value : value;
         }
 
-        private string Refused() =>
-            errors != 0 ? "ERR -7 Not possible when motor disabled" : values["MODE"] != "2" ? "ERR -6 Not possible in mode" : null;
+        // moves run in mode Remote (2); homing also in mode Home (5), the mode the program homes in
+        private string Refused(string name) =>
+            errors != 0 ? "ERR -7 Not possible when motor disabled"
+            : values["MODE"] != "2" && !(name == "RUNH" && values["MODE"] == "5") ? "ERR -6 Not possible in mode" : null;
 
         private static bool Res(string arg) => new[] { "8", "16", "32", "64", "128", "256" }.Contains(arg);
     }

@@ -30,6 +30,8 @@ namespace ValberioLansatix.Tests
                 Assert.Equal(750, smd3.ActualPosition);
                 smd3.MoveAbsolute(-200);
                 Assert.Equal(-200, smd3.ActualPosition);
+                smd3.Mode = Mode.Home; // StartMotionCommand homes in mode Home
+                smd3.StartHome("-");
                 Assert.True(smd3.Flags().Status.HasFlag(ResponseFlags.States.MotorStandby));
                 smd3.Disconnect();
             }
