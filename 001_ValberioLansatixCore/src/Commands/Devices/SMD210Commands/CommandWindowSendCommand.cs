@@ -17,7 +17,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
         {
             _viewmodel.WriteOutput("");
             var command = parameter.ToString();
-            if (command.Length > 1)
+            if (command.Length > 1 || command == "Q")//Q lists the program, alone as in QQ
             {
                 _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().ConnectionTimer.Stop();
                 _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(() =>
