@@ -320,7 +320,7 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                 }
             });
             
-            Mk_MessageBox.Show("Retrieving program, please wait...",Mk_MessageBox.MessageBoxIcons.Info);
+            Mk_MessageBox.Show("Retrieving program, please wait...",Mk_MessageBox.MessageBoxIcons.Info, "VALBERIO - Retrieving");
         }
 
         public const int WM_SYSCOMMAND = 0x0112;
