@@ -114,26 +114,28 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.TemperatureSensorSMD4 = set[0].TemperatureSensorSMD4;
                                 device.TemperatureSensorSMD4 = (Equipment.SMD4Api.TemperatureSensorType)set[0].TemperatureSensorSMD4;
 
+                                // start and stop speeds before the target speed, which every selected drive then shares,
+                                // and the target before the ramps, which divide by it
+                                _viewmodel.StartFrequency = set[0].StartFrequency;
+                                device.StartFrequency = (double)set[0].StartFrequency;
+
+                                _viewmodel.StopFrequency = set[0].StopFrequency;
+                                device.StopFrequency = (double)set[0].StopFrequency;
+
+                                _viewmodel.StepFrequency = set[0].StepFrequency;
+                                device.StepFrequency = (double)set[0].StepFrequency;
+
                                 _viewmodel.AccelerationTime = set[0].AccelerationTime;
                                 device.AccelerationTime = (double)set[0].AccelerationTime;
 
                                 _viewmodel.DecelerationTime = set[0].DecelerationTime;
                                 device.DecelerationTime = (double)set[0].DecelerationTime;
 
-                                _viewmodel.StartFrequency = set[0].StartFrequency;
-                                device.StartFrequency = (double)set[0].StartFrequency;
-
                                 _viewmodel.Acceleration = set[0].Acceleration;
                                 device.Acceleration = (double)set[0].Acceleration;
 
-                                _viewmodel.StepFrequency = set[0].StepFrequency;
-                                device.StepFrequency = (double)set[0].StepFrequency;
-
                                 _viewmodel.Deceleration = set[0].Deceleration;
                                 device.Deceleration = (double)set[0].Deceleration;
-
-                                _viewmodel.StopFrequency = set[0].StopFrequency;
-                                device.StopFrequency = (double)set[0].StopFrequency;
 
                                 _viewmodel.WaitTime = set[0].WaitTime;
                                 device.WaitTime = (double)set[0].WaitTime;
@@ -189,19 +191,21 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 _viewmodel.PowerDownDelay = set[0].PowerDownDelay;
                                 _viewmodel.Freewheel = set[0].Freewheel;
                                 _viewmodel.TemperatureSensor = set[0].TemperatureSensor;
-                                _viewmodel.AccelerationTime = set[0].AccelerationTime;
-                                _viewmodel.DecelerationTime = set[0].DecelerationTime;
                                 _viewmodel.MicroStepResolution = set[0].MicroStepResolution;
+                                // start and stop speeds before the target speed, which every selected drive then shares,
+                                // and the target before the ramps, which divide by it
                                 _viewmodel.StartFrequency = set[0].StartFrequency;
                                 device.StartFrequency = (double)set[0].StartFrequency;
-                                _viewmodel.Acceleration = set[0].Acceleration;
-                                device.Acceleration = (double)set[0].Acceleration;
-                                _viewmodel.StepFrequency = set[0].StepFrequency;
-                                device.StepFrequency = (double)set[0].StepFrequency;
-                                _viewmodel.Deceleration = set[0].Deceleration;
-                                device.Deceleration = (double)set[0].Deceleration;
                                 _viewmodel.StopFrequency = set[0].StopFrequency;
                                 device.StopFrequency = (double)set[0].StopFrequency;
+                                _viewmodel.StepFrequency = set[0].StepFrequency;
+                                device.StepFrequency = (double)set[0].StepFrequency;
+                                _viewmodel.AccelerationTime = set[0].AccelerationTime;
+                                _viewmodel.DecelerationTime = set[0].DecelerationTime;
+                                _viewmodel.Acceleration = set[0].Acceleration;
+                                device.Acceleration = (double)set[0].Acceleration;
+                                _viewmodel.Deceleration = set[0].Deceleration;
+                                device.Deceleration = (double)set[0].Deceleration;
                                 _viewmodel.WaitTime = set[0].WaitTime;
                                 _viewmodel.FullStepTransition = set[0].FullStepTransition;
                                 _viewmodel.FullToMicroTransition = set[0].FullToMicroTransition;
