@@ -153,8 +153,10 @@ namespace Devices
                 if (moveRequests > 0 || velocity != 0)
                     return "ERR -1 Stop Motor First";
                 if (param[1] != "s" && !InRange(arg, Number(param[1]), Number(param[2]))
-                    || name == "IR" && Number(arg) > Number(values["IA"]) || name == "IA" && Number(arg) < Number(values["IR"]))
-                    return "ERR -2 Value out of range"; // and the run current no more than the acceleration current
+                    || name == "IA" && Number(arg) < Number(values["IR"]))
+                    return "ERR -2 Value out of range"; // and the acceleration current no less than the run current
+                if (name == "IR" && Number(arg) > Number(values["IA"]))
+                    values["IA"] = arg; // a run current above the acceleration current raises the acceleration current to it
                 values[name] = arg;
             }
             return values[name];
