@@ -211,6 +211,7 @@ namespace Valberio.Lansatix.Core.Scripting
             scriptLine = stm.Location.Start.Line;
 
             State = EngineState.BreakpointHit;
+            RequestCurrentLineBreakPoint = false; // a pending step ends at this pause
 
             Sc_BreakpointLine(scriptLine, null);
 
@@ -236,6 +237,7 @@ namespace Valberio.Lansatix.Core.Scripting
 
             ClearBreakpoints();
             AddBreakpoints(_viewmodel.GetBreakpoints());
+            RequestCurrentLineBreakPoint = false; // a step left pending by an earlier run does not pause this one
 
             State = EngineState.Running;
 
