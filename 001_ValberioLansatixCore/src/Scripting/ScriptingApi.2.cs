@@ -115,10 +115,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = (int)selectedDevice[i].Smd4ErrorFlags;
@@ -129,10 +126,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = (int)selectedDevice[i].errorFlags;
@@ -155,10 +149,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].TshortErrorFlag;
@@ -169,10 +160,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].TshortErrorFlag;
@@ -195,10 +183,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].TopenErrorFlag;
@@ -209,10 +194,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].TopenErrorFlag;
@@ -235,10 +217,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].TovrErrorFlag;
@@ -249,10 +228,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].TovrErrorFlag;
@@ -276,10 +252,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].MotorShortErrorFlag;
@@ -290,10 +263,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].MotorShortErrorFlag;
@@ -316,10 +286,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].ExternalDisableErrorFlag;
@@ -330,10 +297,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].ExternalDisableErrorFlag;
@@ -356,10 +320,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].EmergencyStopErrorFlag;
@@ -370,10 +331,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].EmergencyStopErrorFlag;
@@ -397,10 +355,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].ConfigErrorFlag;
@@ -411,10 +366,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].ConfigErrorFlag;
@@ -438,10 +390,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = (int)selectedDevice[i].Smd4StatusFlags;
@@ -452,10 +401,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = (int)selectedDevice[i].statusFlag;
@@ -478,10 +424,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].JsconStatusFlag;
@@ -492,10 +435,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].JsconStatusFlag;
@@ -518,10 +458,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].LimitNegativeStatusFlag;
@@ -532,10 +469,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].LimitNegativeStatusFlag;
@@ -559,10 +493,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].LimitPositiveStatusFlag;
@@ -573,10 +504,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].LimitPositiveStatusFlag;
@@ -599,10 +527,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].ExtenStatusFlag;
@@ -613,10 +538,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].ExtenStatusFlag;
@@ -639,10 +561,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].IdentStatusFlag;
@@ -653,10 +572,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].IdentStatusFlag;
@@ -679,10 +595,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (selectedDevice[i].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].StandbyStatusFlag;
@@ -693,10 +606,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 else
                 {
                     scriptCommandInQueue = true;
-                    selectedDevice[i].smdService.Enqueue(() =>
-                    {
-                        selectedDevice[i].QueueFlags();
-                    });
+                    selectedDevice[i].QueueFlags();
                     selectedDevice[i].smdService.Enqueue(() =>
                     {
                         res[i] = selectedDevice[i].StandbyStatusFlag;
