@@ -580,9 +580,9 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (device.DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(() =>
                     {
-                        device.QueueFlags();
                         scriptCommandInQueue = false;
                     });
                     WaitExecuteInstruction();
@@ -601,9 +601,9 @@ namespace Valberio.Lansatix.Core.Scripting
                 else if (device.DeviceType == CandidatesViewModel.ControllerType.SMD3)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(() =>
                     {
-                        device.QueueFlags();
                         scriptCommandInQueue = false;
                     });
                     WaitExecuteInstruction();

@@ -78,9 +78,9 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (device.DeviceType == ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(new Action(() =>
                     {
-                        device.QueueFlags();
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
@@ -97,9 +97,9 @@ namespace Valberio.Lansatix.Core.Scripting
                 else if (device.DeviceType == ControllerType.SMD3)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(new Action(() =>
                     {
-                        device.QueueFlags();
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
@@ -155,9 +155,9 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (device.DeviceType == ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(new Action(() =>
                     {
-                        device.QueueFlags();
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();
@@ -172,9 +172,9 @@ namespace Valberio.Lansatix.Core.Scripting
                 else if (device.DeviceType == ControllerType.SMD3)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(new Action(() =>
                     {
-                        device.QueueFlags();
                         scriptCommandInQueue = false;
                     }));
                     WaitExecuteInstruction();

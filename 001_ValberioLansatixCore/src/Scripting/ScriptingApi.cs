@@ -686,10 +686,10 @@ public bool Select(int device)
                 if (device.DeviceType == CandidatesViewModel.ControllerType.SMD4)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(
                         () =>
                         {
-                            device.QueueFlags();
                             scriptCommandInQueue = false;
                         });
                     WaitExecuteInstruction();
@@ -710,10 +710,10 @@ public bool Select(int device)
                 else if (device.DeviceType == CandidatesViewModel.ControllerType.SMD3)
                 {
                     scriptCommandInQueue = true;
+                    device.QueueFlags();
                     device.smdService.Enqueue(
                         () =>
                         {
-                            device.QueueFlags();
                             scriptCommandInQueue = false;
                         });
                     WaitExecuteInstruction();
