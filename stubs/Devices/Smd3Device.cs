@@ -13,7 +13,7 @@ namespace Devices
         // name minimum maximum factory-value [d = answers "user,real" | r = read only]
         private const string Table =
             "AMAX 0 4291534 100 d|DMAX 0 4291534 100 d|VSTART 0 15000 10 d|VMAX 1 15000 1000 d|VSTOP 1 15000 10 d|" +
-            "THIGH 1 46875 100 d|IA 0 1.044 0.5|IH 0 1.044 0.2|IR 0 1.044 0.5|PREL -8388608 8388607 0|BAKET 0 200 100|" +
+            "THIGH 1 46875 100 d|IA 0 1.044 0.5|IH 0 1.044 0.2|IR 0 1.044 0.5|BAKET 0 200 100|" +
             "IHD 0 327 10|PDDEL 0 5570 10|TZW 0 2796 100|IDENT 0 1 0|AUTOJS 0 1 0|L 0 1 0|L- 0 1 0|L+ 0 1 0|EXTEN 0 1 0|" +
             "F 0 2 0|JSMODE 0 1 0|LP- 0 1 0|LP+ 0 1 0|LSM 0 1 0|MODE 0 5 0|TSEL 0 1 0|EDGE 0 1 0|INTERP 0 1 0|" +
             "RES 8 256 256|TMOT 0 0 25 r|FW 0 0 1.05 r|SER 0 0 12345-678 r";
@@ -26,7 +26,7 @@ namespace Devices
         private const int MotorStandby = 0x40, BakeActive = 0x80, AtSpeed = 0x100, IdentActive = 0x10, EmergencyStop = 0x20;
 
         private Dictionary<string, string> values = Factory(), stored = Factory();
-        private double position, target;
+        private double position, relativeZero, target;
         private int velocity, errors;
         private bool moving, baking;
 
@@ -53,10 +53,17 @@ namespace Devices
             switch (name)
             {
                 case "PACT":
+                case "PREL":
                     if (arg != null && !InRange(arg, -8388608, 8388607))
                         return "ERR -2 Value out of range";
-                    position = arg != null ? Number(arg) : position;
-                    return Format(position);
+                    if (arg != null && name == "PACT")
+                    {
+                        relativeZero += Number(arg) - position; // the relative counter reads as before
+                        position = Number(arg);
+                    }
+                    else if (arg != null)
+                        relativeZero = position - Number(arg);
+                    return Format(name == "PACT" ? position : position - relativeZero);
                 case "VACT":
                     return Format(velocity * Number(values["VMAX"]));
                 case "RUNA":

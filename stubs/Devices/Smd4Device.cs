@@ -67,9 +67,22 @@ namespace Devices
                 case "ENCRSTZ":
                     return null;
                 case "PABS":
-                    return Format(position);
                 case "PREL":
-                    return Format(position - relativeZero);
+                    if (arg != null)
+                    {
+                        if (moveRequests > 0 || velocity != 0)
+                            return "ERR -1 Stop Motor First";
+                        if (!InRange(arg, -1e12, 1e12))
+                            return "ERR -2 Value out of range";
+                        if (name == "PABS")
+                        {
+                            relativeZero += Number(arg) - position; // the relative counter reads as before
+                            position = Number(arg);
+                        }
+                        else
+                            relativeZero = position - Number(arg);
+                    }
+                    return Format(name == "PABS" ? position : position - relativeZero);
                 case "FREQ":
                     return Format(moveRequests > 0 ? Number(values["FSTEP"]) : Math.Abs(velocity) * Number(values["FSTEP"]));
                 case "ENCRD": // not installed: flags, absolute position, speed, relative position

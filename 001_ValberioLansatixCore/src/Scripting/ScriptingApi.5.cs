@@ -89,6 +89,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>
                     {
+                        device.Device.smd4Controller.ActualPosition = value;
                         device.AbsolutePosition = value.ToString();
                         scriptCommandInQueue = false;
                     }));
@@ -108,6 +109,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>
                     {
+                        device.Device.smdController.ActualPosition = value;
                         device.AbsolutePosition = value.ToString();
                         scriptCommandInQueue = false;
                     }));
@@ -164,6 +166,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>
                     {
+                        device.Device.smd4Controller.RelativePosition = value;
                         device.RelativePosition = value.ToString();
                         scriptCommandInQueue = false;
                     }));
@@ -183,6 +186,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(new Action(() =>
                     {
+                        device.Device.smdController.RelativePosition = value;
                         device.RelativePosition = value.ToString();
                         scriptCommandInQueue = false;
                     }));

@@ -462,9 +462,17 @@ namespace Valberio.Equipment.SMD4Api
 
         public double ActualStepFrequency => actualStepFrequency.Read();
 
-        public double ActualPosition => actualPosition.Read();
+        public double ActualPosition
+        {
+            get { return actualPosition.Read(); }
+            set { actualPosition.Write(value); }
+        }
 
-        public double RelativePosition => relativePosition.Read();
+        public double RelativePosition
+        {
+            get { return relativePosition.Read(); }
+            set { relativePosition.Write(value); }
+        }
 
         public double StartFrequency
         {
