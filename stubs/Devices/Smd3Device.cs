@@ -54,6 +54,8 @@ namespace Devices
             {
                 case "PACT":
                 case "PREL":
+                    if (arg != null && name == "PREL" && velocity != 0)
+                        return "ERR -1 Stop Motor First";
                     if (arg != null && !InRange(arg, -8388608, 8388607))
                         return "ERR -2 Value out of range";
                     if (arg != null && name == "PACT")
