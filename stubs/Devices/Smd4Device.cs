@@ -70,8 +70,8 @@ namespace Devices
                 case "PREL":
                     if (arg != null)
                     {
-                        if (moveRequests > 0 || velocity != 0)
-                            return "ERR -1 Stop Motor First";
+                        if (name == "PABS" && (moveRequests > 0 || velocity != 0))
+                            return "ERR -1 Stop Motor First"; // the relative counter is set while moving, as ZREL
                         if (!InRange(arg, -1e12, 1e12))
                             return "ERR -2 Value out of range";
                         if (name == "PABS")
