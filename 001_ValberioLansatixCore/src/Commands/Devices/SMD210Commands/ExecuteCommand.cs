@@ -34,6 +34,8 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
 
             _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().smdService.Enqueue(() =>
             {
+                try
+                {
 
                 foreach (SMD210CodeLine line in _viewmodel.SMD210Code)
                 {
@@ -70,13 +72,16 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                         }
                     }
                 }
-
+                }
+                finally
+                {
                 _viewmodel.synchronizationContext.Post(o =>
                 {
                     _viewmodel.killed = true;
                 }, _viewmodel);
 
                 _viewmodel.ProjectViewModel.Dvm.SelectedSMD210.First().ConnectionTimer.Start();
+                }
 
             });
         }
