@@ -30,6 +30,10 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                     while (!reader.EndOfStream)
                     {
                         string line = reader.ReadLine();
+                        if (line.Length == 0)
+                        {
+                            continue;
+                        }
                         string[] ins = { "", "" };
                         if (Path.GetExtension(dialog.FileName) == ".smp")
                         {
@@ -49,6 +53,10 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                         else
                         {
                             ins = line.Split('|');
+                            if (ins.Length < 2)
+                            {
+                                ins = new string[] { ins[0], "" };
+                            }
                         }
 
                         switch (ins[0])
