@@ -299,9 +299,12 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                         }
                         else
                         {
-                            _viewmodel.SMD210Code.Add(new SMD210CodeLine(_viewmodel.SMD210Code.Count, SMD210CodeLine.Instructions.Comment, code, arguments));
+                            _viewmodel.synchronizationContext.Post(delegate
+                            {
+                                _viewmodel.SMD210Code.Add(new SMD210CodeLine(_viewmodel.SMD210Code.Count, SMD210CodeLine.Instructions.Comment, code, arguments));
 
-                            _viewmodel.LineNumber = _viewmodel.SMD210Code.Count - 1;
+                                _viewmodel.LineNumber = _viewmodel.SMD210Code.Count - 1;
+                            }, _viewmodel);
                         }
                     }
 
