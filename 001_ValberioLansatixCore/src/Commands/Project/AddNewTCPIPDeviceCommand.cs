@@ -28,12 +28,18 @@ namespace Valberio.Lansatix.Core.Commands.Project
         {
             if (_viewmodel.EthernetDevice == "SMD4")
             {
+                if (!IPAddress.TryParse(_viewmodel.IpAddress, out var ipAddress))
+                {
+                    Mk_MessageBox.Show("Invalid IP address.", Mk_MessageBox.MessageBoxIcons.Error);
+                    return;
+                }
+
                 var smd4 = new SMD4();
                 var connectionDescriptor = new ConnectionDescriptor
                 {
                     Interface = ComsInterface.Tcp,
                     Protocol = ComsProtocol.Text,
-                    IpAddress = IPAddress.Parse(_viewmodel.IpAddress),
+                    IpAddress = ipAddress,
                     TcpPortNumber = (ushort?) _viewmodel.Port
                 };
 
