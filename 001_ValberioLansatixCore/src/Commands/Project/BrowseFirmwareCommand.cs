@@ -29,7 +29,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             {
                     _viewmodel.FileName = Path.GetFileName(ofd1.FileName);
                     _viewmodel.FilePath = ofd1.FileName;
-                    if (Path.GetExtension(ofd1.FileName) == ".hex")
+                    if (string.Equals(Path.GetExtension(ofd1.FileName), ".hex", System.StringComparison.OrdinalIgnoreCase))
                     {
                         _viewmodel.CorrectFile = true;
                         // the chosen file can be written to any listed device, update found or not
