@@ -28,8 +28,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
             {
                 SaveFileDialog saveFile = null;
 
+                using (saveFile = new SaveFileDialog { Filter = "VALBERIO project file (*.valberio)| *.valberio|All files (*.*) | *.* ", ShowHelp = false, CreatePrompt = false, OverwritePrompt = true })
                 {
-                    saveFile = new SaveFileDialog { Filter = "VALBERIO project file (*.valberio)| *.valberio|All files (*.*) | *.* ", ShowHelp = false, CreatePrompt = false, OverwritePrompt = true };
                     DialogResult result = saveFile.ShowDialog();
 
                     if (result == DialogResult.OK)
