@@ -25,7 +25,7 @@ namespace Valberio.Lansatix.Core.Commands.Scripts.BuildAScript
 			switch (x)
 			{
 				case "Select Motor - ":
-					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.Select(" + "\"" + d + "\"" + ")");
+					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.Select(" + "\"" + d.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"" + ")");
 					break;
 				case "Run Current - ":
 					if (float.TryParse(d, out var _))
@@ -238,7 +238,7 @@ namespace Valberio.Lansatix.Core.Commands.Scripts.BuildAScript
 					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.Gateway(" + "\"" + d + "\"" + ")");
 					break;
 				case "Log Custom Message - ":
-					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.Log(" + "\"" + d + "\"" + ")");
+					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"smd.Log(" + "\"" + d.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"" + ")");
 					break;
 				case "Comment - ":
 					_viewmodel.scriptingViewModel.codeEditor.PlaceCode($"//" + d);
