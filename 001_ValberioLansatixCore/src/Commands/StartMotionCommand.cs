@@ -123,6 +123,11 @@ namespace Valberio.Lansatix.Core.Commands
                                     break;
                             }
                             break;
+
+                        default:
+                            dv.StartEnabled = true;
+                            dv.StopEnabled = false;
+                            break;
                     }
                 }
             }
