@@ -2,7 +2,8 @@
 // CodeTextboxHost calls, for the FastColoredTextBox stand-in beside it. Show opens a list under
 // the caret of the items whose Compare(fragment) is not Hidden, the fragment being the word (with
 // dots) before the caret; Up/Down pick, Enter (or Tab) puts the item's text in place of the
-// fragment ('^' in a snippet marks where the caret goes), Escape closes.
+// fragment ('^' in a snippet marks where the caret goes), Escape closes. An item whose ImageIndex
+// lies in ImageList is drawn with that image before its text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -102,6 +103,7 @@ namespace AutocompleteMenuNS
         public object TargetControlWrapper { get; set; }
         public bool AllowsTabKey { get; set; }
         public bool Enabled { get; set; } = true;
+        public ImageList ImageList { get; set; }
 
         public void SetAutocompleteItems(IEnumerable<AutocompleteItem> items)
         {
@@ -257,15 +259,22 @@ namespace AutocompleteMenuNS
                 return;
             e.DrawBackground();
             bool selected = (e.State & DrawItemState.Selected) != 0;
+            var item = (AutocompleteItem)list.Items[e.Index];
+            int textLeft = e.Bounds.X + 2;
+            if (ImageList != null && item.ImageIndex >= 0 && item.ImageIndex < ImageList.Images.Count)
+            {
+                e.Graphics.DrawImage(ImageList.Images[item.ImageIndex], e.Bounds.X + 1, e.Bounds.Y);
+                textLeft += ImageList.ImageSize.Width + 2;
+            }
             var args = new PaintItemEventArgs(e.Graphics, e.Bounds)
             {
-                TextRect = new RectangleF(e.Bounds.X + 2, e.Bounds.Y, e.Bounds.Width - 2, e.Bounds.Height),
+                TextRect = new RectangleF(textLeft, e.Bounds.Y, e.Bounds.Right - textLeft, e.Bounds.Height),
                 StringFormat = new StringFormat { LineAlignment = StringAlignment.Center },
                 Font = Font,
                 IsSelected = selected,
                 Colors = colors
             };
-            ((AutocompleteItem)list.Items[e.Index]).OnPaint(args);
+            item.OnPaint(args);
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Drawing.Drawing2D;
 using System.Windows;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using Valberio.Lansatix.Core.ViewModels;
@@ -197,6 +198,7 @@ namespace Valberio.Lansatix.Core.Controls
             autocompleteMenu1.Items = new string[0];
             autocompleteMenu1.MaximumSize = new System.Drawing.Size((int)Math.Round( 250 * dpi), (int)Math.Round(200 * dpi));
             autocompleteMenu1.TargetControlWrapper = null;
+            autocompleteMenu1.ImageList = imageList1;
             autocompleteMenu1.Hovered += AutocompleteMenu1_Hovered;
             autocompleteMenu1.SetAutocompleteMenu(_innerTextbox, autocompleteMenu1);
             autocompleteMenu1.AllowsTabKey = true;
@@ -317,7 +319,7 @@ namespace Valberio.Lansatix.Core.Controls
                 }
             }
 
-            if (_innerTextbox.GetLineText(_innerTextbox.Selection.Start.iLine).Contains("smd ="))
+            if (Regex.IsMatch(_innerTextbox.GetLineText(_innerTextbox.Selection.Start.iLine), @"(?<![\w$.])smd =(?!=)"))
             {
                 _innerTextbox.Selection = _innerTextbox.GetLine(_innerTextbox.Selection.Start.iLine);
                 _innerTextbox.SelectedText = string.Empty;
@@ -384,6 +386,8 @@ namespace Valberio.Lansatix.Core.Controls
             }
             catch (Exception)
             {
+                _innerTextbox.Selection.EndUpdate();
+                _innerTextbox.EndUpdate();
                 Mk_MessageBox.Show("Insert point for snippet is not valid. Place the cursor at the desired insert point in the file and try again.", Mk_MessageBox.MessageBoxIcons.Info, "");
             }
         }
@@ -574,6 +578,7 @@ namespace Valberio.Lansatix.Core.Controls
                 tpHelp = new global::Valberio.Lansatix.Wpf.Scripting.HelpText();
                 tpHelp.AddDescription(snippet.HelpDescription);
                 HelpText = tpHelp.Rtf;
+                HelpTextAdded?.Invoke(HelpText, null);
                 return true;
             }
             return false;
