@@ -207,7 +207,7 @@ namespace Valberio.Lansatix.Core.Library
                 "    smd.QuickStop()\r\n" +
                 "\r\n" +
                 "    // If the starting temperature is colder than ending temperature\r\n" +
-                "    if (startingtemp < endtemp) {\r\n" +
+                "    if (parseFloat(startingtemp) < parseFloat(endtemp)) {\r\n" +
                 "        // Output the thermocouple input is connected correct\r\n" +
                 "        smd.Log(\"Thermo-couple is connected correctly\");\r\n" +
                 "    }\r\n" +
@@ -250,7 +250,7 @@ namespace Valberio.Lansatix.Core.Library
                 "    smd.QuickStop()\r\n" +
                 "\r\n" +
                 "    // If the starting temperature is colder than ending temperature\r\n" +
-                "    if (startingtemp < endtemp) {\r\n" +
+                "    if (parseFloat(startingtemp) < parseFloat(endtemp)) {\r\n" +
                 "        // Output the thermocouple input is connected correct\r\n" +
                 "        smd.Log(\"Thermo-couple is connected correctly\");\r\n" +
                 "    }\r\n" +
