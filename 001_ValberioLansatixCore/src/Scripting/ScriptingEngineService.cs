@@ -651,10 +651,11 @@ namespace Valberio.Lansatix.Core.Scripting
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Debug.WriteLine("Scripting Worker thread crashed:", ex);
+                    System.Diagnostics.Debug.WriteLine("Scripting Worker thread crashed: " + ex);
                     Action dummy;
                     while(_actionQueue.TryTake(out dummy))
-                        throw;
+                    {
+                    }
                 }
 
 
