@@ -125,7 +125,7 @@ namespace Valberio.Lansatix.Core.Scripting
             for (int i = 0; i < devices.Count(); i++)
             {
               
-                if (devices[i] < _devices.Count())
+                if (devices[i] < _devices.Count() && devices[i] >= 0)
                 {
                     if (_devices[devices[i]].Device.Status == DeviceModel.State.Ready)
                     {
@@ -164,6 +164,7 @@ namespace Valberio.Lansatix.Core.Scripting
 
         public void SelectAll()
         {
+            selectedDevice.Clear();
             foreach (var device in _devices)
             {
                 selectedDevice.Add(device);
@@ -195,6 +196,7 @@ namespace Valberio.Lansatix.Core.Scripting
                 if (device.Device.Metadata.Serial == serialNumber)
                 {
                     device.RemoveDeviceThroughScript();
+                    return true;
                 }
 
                 
@@ -215,7 +217,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                 device.smdService.Enqueue(() =>
                 {
-                    device.Device.upsilonController.Connect("COM " + args[3] + " TEXT");
+                    device.Device.upsilonController.Connect("COM " + new string(args.Skip(3).ToArray()) + " TEXT");
                     scriptCommandInQueue = false;
                 });
                 WaitExecuteInstruction();
@@ -335,7 +337,7 @@ namespace Valberio.Lansatix.Core.Scripting
                     scriptCommandInQueue = true;
                     device.smdService.Enqueue(() =>
                     {
-                        device.Identifying = true;
+                        device.Identifying = value;
                         device.Device.upsilonController.Identify = value;
                         scriptCommandInQueue = false;
                     });
@@ -411,7 +413,7 @@ namespace Valberio.Lansatix.Core.Scripting
         public void JoystickMode(int value)
         {
             if(selectedDevice.Count()==0) throw new ArgumentException("No devices selected");
-            if (!Enum.IsDefined(typeof(Upsilon20API.Mode), value)) throw new ArgumentException("Value out of range");
+            if (!Enum.IsDefined(typeof(Jsmode), value)) throw new ArgumentException("Value out of range");
             foreach (var device in selectedDevice)
             {
                 scriptCommandInQueue = true;
@@ -886,6 +888,10 @@ namespace Valberio.Lansatix.Core.Scripting
                 {
                     throw new ArgumentException(device.DisplayName + " ERR -6 Not possibile in mode");
                 }
+                if (!device.StandbyStatusFlag)
+                {
+                    throw new ArgumentException(device.DisplayName + " ERR -1 Stop motor first");
+                }
                 scriptCommandInQueue = true;
                 device.smdService.Enqueue(() =>
                 {
@@ -895,7 +901,6 @@ namespace Valberio.Lansatix.Core.Scripting
                         scriptCommandInQueue = false;
                         throw new ArgumentException(device.DisplayName + " ERR -1 Stop motor first");
                     }
-                    device.Device.upsilonController.MoveVelocity(value);
                     device.Device.upsilonController.MoveVelocity(value);
                     scriptCommandInQueue = false;
                 });
