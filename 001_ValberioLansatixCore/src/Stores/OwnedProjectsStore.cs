@@ -46,7 +46,7 @@ namespace Valberio.Lansatix.Core.Stores
         /// </summary>
         public void RemoveProject(string Name)
         {
-            for (var i = 0; i < _projects.Count; i++)
+            for (var i = _projects.Count - 1; i >= 0; i--)
                 if (_projects[i].Name == Name)
                     _projects.RemoveAt(i);
             OnProjectsChanged();
