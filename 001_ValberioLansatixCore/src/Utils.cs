@@ -70,7 +70,7 @@ namespace Valberio.Lansatix.Core
       g = HueToRgb(q, p, h);
       b = HueToRgb(q, p, h - 1d/3d);
 
-      return Color.FromArgb(color.A, (int)(r * 255), (int)(g * 255), (int)(b * 255));
+      return Color.FromArgb(color.A, (int)Math.Round(r * 255), (int)Math.Round(g * 255), (int)Math.Round(b * 255));
     }
 
     private static double HueToRgb(double p, double q, double t)
