@@ -107,7 +107,7 @@ namespace Valberio.Lansatix.Core.ViewModels
 
         private bool CommandFilter(object item)
         {
-            return (item as SMD3Code).Title.Contains(Filter);
+            return (item as SMD3Code).Title.IndexOf(Filter, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
 
         private void SetUp()
