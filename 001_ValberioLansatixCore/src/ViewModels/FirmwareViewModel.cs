@@ -193,9 +193,11 @@ namespace Valberio.Lansatix.Core.ViewModels
             try
             {
                 Uri path = new Uri("https://updates.example/dev/software/lansatix/firmwareupdates.xml");
-                WebClient client = new WebClient();
-
-                var data = client.DownloadString(path);
+                string data;
+                using (WebClient client = new WebClient())
+                {
+                    data = client.DownloadString(path);
+                }
 
                 var serializer = new XmlSerializer(typeof(Data.FirmwareUpdateInfoEventArgs));
                 XmlReader reader = new XmlTextReader(new StringReader(data))
