@@ -78,6 +78,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         private void Log(Exception ex)
         {
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Valberio\\Valberio Device Control\\log.txt";
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
 
             if (MessageBox.Show("An internal error has occurred, and this application will now close.\r\n\r\nDiagnostic info has been saved to '" + path + "'.\r\n\r\nClick ok to go to this location. Please consider emailing this file to support@device-vendor.example so the crash can be investigated.", "SMD3") == MessageBoxResult.OK)
             {
@@ -94,7 +95,6 @@ namespace Valberio.Lansatix.Core.ViewModels
             sb.AppendLine(ex.Message.ToString());
             sb.AppendLine(frame.GetMethod().DeclaringType.FullName);
             sb.AppendLine("Line: " + lineNumber.ToString());
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.AppendAllText(path, sb.ToString());
         }
     }
