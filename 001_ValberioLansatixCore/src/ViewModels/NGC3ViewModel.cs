@@ -147,19 +147,24 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 for (int f = 0; f < devicesViewModel.NGC3s.Count && !named; f++)
                 {
-                    for (int r = 0; r < devicesViewModel.NGC3s.Count && !named; r++)
+                    bool taken = false;
+                    for (int r = 0; r < devicesViewModel.NGC3s.Count && !taken; r++)
                     {
-                        if (devicesViewModel.NGC3s[r].Device.Name.Contains(devicesViewModel.NameIndex.ToString()))
+                        if (devicesViewModel.NGC3s[r].Device.Name == "NGC3_" + devicesViewModel.NameIndex.ToString())
                         {
-                            devicesViewModel.NameIndex++;
+                            taken = true;
                         }
-                        else
+                    }
+                    if (taken)
+                    {
+                        devicesViewModel.NameIndex++;
+                    }
+                    else
+                    {
+                        if (Device.Name == null)
                         {
-                            if (Device.Name == null)
-                            {
-                                DisplayName = "NGC3_" + devicesViewModel.NameIndex.ToString();
-                                named = true;
-                            }
+                            DisplayName = "NGC3_" + devicesViewModel.NameIndex.ToString();
+                            named = true;
                         }
                     }
                 }
