@@ -43,7 +43,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 {
                     for (int i = 0; i < devicesViewModel.SMD210s.Count; i++)
                     {
-                        if (!(devicesViewModel.SMD210s[i].Device.Name.Contains(Convert.ToString(devicesViewModel.NameIndex))))
+                        if (!devicesViewModel.SMD210s.Any(d => d.Device.Name == "SMD210_" + Convert.ToString(devicesViewModel.NameIndex)))
                         {
                             if (Device.Name == null)
                             {
