@@ -93,7 +93,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             // three lines, 2 is accepted and 3 is refused.
             set
             {
-                if (value < SMD210Code.Count && int.TryParse(value.ToString(), out int test))
+                if (value >= 0 && value < SMD210Code.Count && int.TryParse(value.ToString(), out int test))
                 {
                     lineNumber = value;
                     WriteHelp();
@@ -301,8 +301,10 @@ namespace Valberio.Lansatix.Core.ViewModels
                             }
                         case SMD210CodeLine.Instructions.Jumpif:
                             {
-                                jumpInput = (SMD210CodeLine.UserInput)int.Parse(SMD210Code[lineNumber].Arguments[0].ToString());
-                                if (SMD210Code[lineNumber].Arguments[1] == 'L')
+                                string jumpArgs = SMD210Code[lineNumber].Arguments;
+                                int comma = jumpArgs.IndexOf(',');
+                                jumpInput = (SMD210CodeLine.UserInput)int.Parse(jumpArgs.Substring(comma + 1));
+                                if (jumpArgs[comma - 1] == 'L')
                                 {
                                     jumpState = SMD210CodeLine.State.Low;
                                 }
@@ -310,7 +312,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                                 {
                                     jumpState = SMD210CodeLine.State.High;
                                 }
-                                jumpIfLine = int.Parse(SMD210Code[lineNumber].Arguments.Split(',')[1]);
+                                jumpIfLine = comma > 1 ? int.Parse(jumpArgs.Substring(0, comma - 1)) : (int?)null;
                                 OnPropertyChanged(nameof(JumpIfLine));
                                 OnPropertyChanged(nameof(JumpInput));
                                 OnPropertyChanged(nameof(JumpState));
@@ -350,6 +352,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                         case SMD210CodeLine.Instructions.Slew:
                             {
                                 slew = int.Parse(SMD210Code[lineNumber].Arguments);
+                                OnPropertyChanged(nameof(Slew));
                                 break;
                             }
                         // Two characters, input digit then state letter. "2L" gives input 2 and
@@ -923,6 +926,8 @@ namespace Valberio.Lansatix.Core.ViewModels
             OnPropertyChanged(nameof(Motor));
             clearInput = null;
             OnPropertyChanged(nameof(ClearInput));
+            delay = null;
+            OnPropertyChanged(nameof(Delay));
             force = null;
             OnPropertyChanged(nameof(Force));
             goTo = null;
