@@ -163,7 +163,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         public List<BreakPoint> breakPoints { get { return script.breakPoints; } 
             set { script.breakPoints = value; } }
         public string Name { get { return script.Name + ".js"; }
-            set { script.Name = value+".js"; OnPropertyChanged(nameof(Name)); }
+            set { script.Name = (value != null && value.EndsWith(".js")) ? value.Substring(0, value.Length - 3) : value; OnPropertyChanged(nameof(Name)); }
         }
         public  bool Modified { get { return script.Modified; } 
             set { script.Modified = value; OnPropertyChanged(nameof(Modified)); } }
