@@ -241,7 +241,7 @@ namespace Valberio.Lansatix.Core.ViewModels
 
             smdService.Enqueue(() => StartFrequency = Device.upsilonController.StartFrequencyValues.Real);
             smdService.Enqueue(() => Acceleration = Device.upsilonController.AccelerationValues.Real);
-            smdService.Enqueue(() => StepFrequency = Device.upsilonController.StepFrequecyValues.Real);
+            smdService.Enqueue(() => { stepFrequency = Device.upsilonController.StepFrequecyValues.Real; OnPropertyChanged(nameof(StepFrequency)); });
             smdService.Enqueue(() => Deceleration = Device.upsilonController.DecelerationValues.Real);
             smdService.Enqueue(() => { StopFrequency = Device.upsilonController.StopFrequencyValues.Real; devicesViewModel.StepMotorsNeedUpdating = true; });
 
