@@ -242,6 +242,10 @@ namespace SMD210API
             {
                 this.sendReceive(init.Mnemonic, new string[] { option.ToString() });
             }
+            else
+            {
+                throw new ArgumentOutOfRangeException();
+            }
         }
 
         public void Jump(int line)
@@ -552,7 +556,7 @@ namespace SMD210API
             }
             catch (Exception e)
             {
-                
+                throw;
             }
         }
 
