@@ -71,7 +71,7 @@ namespace SMD3API
                 { 
                     throw new System.Exception(string.Join(",", reply));
                 }
-                if (System.Convert.ToInt32(reply[0], System.Globalization.CultureInfo.InvariantCulture) != (int)value)
+                if (System.Convert.ToInt32(reply[0].IndexOf('(') != -1 ? reply[0].Substring(0, reply[0].IndexOf('(')) : reply[0], System.Globalization.CultureInfo.InvariantCulture) != (int)value)
                 {
                     throw new DataMissmatchException();
                 }
