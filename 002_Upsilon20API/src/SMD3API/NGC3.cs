@@ -73,7 +73,7 @@ namespace SMD3API
 
         public NGC3(SerialPort serialPort)
         {
-            _serialPort = new SerialPort();
+            _serialPort = serialPort;
             stopWatch = new Stopwatch();
             BuildRegex();
         }
@@ -276,20 +276,29 @@ namespace SMD3API
 
             List<String> portNames = new List<string>();
 
-            RegistryKey rk1 = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum");
-
-            foreach (String s3 in rk1.GetSubKeyNames())
+            using (RegistryKey rk1 = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Enum"))
             {
-                RegistryKey rk2 = rk1.OpenSubKey(s3);
-                foreach (String s in rk2.GetSubKeyNames())
+                foreach (String s3 in rk1.GetSubKeyNames())
                 {
-                    if (re.Match(s).Success)
+                    using (RegistryKey rk2 = rk1.OpenSubKey(s3))
                     {
-                        RegistryKey rk3 = rk2.OpenSubKey(s);
-                        foreach (String s2 in rk3.GetSubKeyNames())
+                        foreach (String s in rk2.GetSubKeyNames())
                         {
-                            RegistryKey rk4 = rk3.OpenSubKey(s2).OpenSubKey("Device Parameters");
-                            portNames.Add((String)rk4.GetValue("PortName"));
+                            if (re.Match(s).Success)
+                            {
+                                using (RegistryKey rk3 = rk2.OpenSubKey(s))
+                                {
+                                    foreach (String s2 in rk3.GetSubKeyNames())
+                                    {
+                                        using (RegistryKey rkDevice = rk3.OpenSubKey(s2))
+                                        using (RegistryKey rk4 = rkDevice.OpenSubKey("Device Parameters"))
+                                        {
+                                            if (rk4 != null)
+                                                portNames.Add((String)rk4.GetValue("PortName"));
+                                        }
+                                    }
+                                }
+                            }
                         }
                     }
                 }
