@@ -39,8 +39,8 @@ namespace Upsilon20API
             if (responseValues[0].Contains("ERR"))
                 throw new InvalidDataException(String.Join(",", responseValues));
 
-            accelerationValues.User = double.Parse(responseValues[0]);
-            accelerationValues.Real = double.Parse(responseValues[1]);
+            accelerationValues.User = double.Parse(responseValues[0], System.Globalization.CultureInfo.InvariantCulture);
+            accelerationValues.Real = double.Parse(responseValues[1], System.Globalization.CultureInfo.InvariantCulture);
 
             if (accelerationValues.User > MaximumValue || accelerationValues.User < MinimumValue)
                 throw new ArgumentOutOfRangeException();
