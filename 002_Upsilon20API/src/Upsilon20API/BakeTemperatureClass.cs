@@ -29,7 +29,7 @@ namespace Upsilon20API
         public int EmulatedValueDefault { get { return 200; } }
 
 
-        protected int MaximumValue { get { return 200; } }
+        protected int MaximumValue { get { return 392; } }
         protected int MinimumValue { get { return 0; } }
 
 
