@@ -120,7 +120,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float currentVal = (float)value;
+            float currentVal = Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
             _WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, ModbusClient.ConvertFloatToRegisters(currentVal));
         }
 
