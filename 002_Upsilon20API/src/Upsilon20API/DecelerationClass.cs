@@ -40,8 +40,8 @@ namespace Upsilon20API
             if (txtResponse[0].Contains("ERR"))
                 throw new InvalidDataException(String.Join(",", txtResponse));
 
-            decelerationValues.User = double.Parse(txtResponse[0]);
-            decelerationValues.Real = double.Parse(txtResponse[1]);
+            decelerationValues.User = double.Parse(txtResponse[0], System.Globalization.CultureInfo.InvariantCulture);
+            decelerationValues.Real = double.Parse(txtResponse[1], System.Globalization.CultureInfo.InvariantCulture);
 
 
             if (decelerationValues.User > MaximumValue || decelerationValues.User < MinimumValue)
@@ -83,7 +83,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float decelVal = (float)value;
+            float decelVal = Convert.ToSingle(value);
             _WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, ModbusClient.ConvertFloatToRegisters(decelVal));
         }
     }
