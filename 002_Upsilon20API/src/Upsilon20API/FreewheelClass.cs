@@ -47,7 +47,7 @@ namespace Upsilon20API
 
         public override object ReadModbusProtocol()
         {
-            return (SMD3API.Freewheel)ModbusClient.ConvertRegistersToInt(base._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount));
+            return (SMD3API.Freewheel)base._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount)[0];
         }
 
         public override void WriteTextProtocol(object value)
