@@ -23,7 +23,17 @@ namespace Upsilon20API
         {
             try
             {
-                return base._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount)[0];
+                var registers = base._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount);
+                string address = "";
+                foreach (var register in registers)
+                {
+                    if (register == 0)
+                    {
+                        break;
+                    }
+                    address += (char)register;
+                }
+                return address;
             }
             catch (Exception)
             {
@@ -45,10 +55,14 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            int[] data = new int[1];
+            string text = Convert.ToString(value);
+            for (int i = 0; i < RegisterCount; i++)
+            {
+                int[] data = new int[1];
 
-            data[0] = Convert.ToInt32(value);
-            base._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC06, data); //Do as an fc06 since it's a single register
+                data[0] = i < text.Length ? text[i] : 0;
+                base._WriteModbusCallback(HoldingDataAddress + i, ModbusTables.FC06, data); //Do as fc06 writes, one register per character
+            }
         }
 
         public override void WriteTextProtocol(object value)
