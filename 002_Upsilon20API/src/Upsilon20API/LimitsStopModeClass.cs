@@ -24,7 +24,7 @@ namespace Upsilon20API
         {
             try
             {
-                return Convert.ToBoolean(base._ReadModbusCallback(CoilDataAddress, ModbusTables.FC01, RegisterCount)[0]);
+                return (SMD3API.StopMode)Convert.ToInt32(base._ReadModbusCallback(CoilDataAddress, ModbusTables.FC01, RegisterCount)[0]);
             }
             catch (Exception)
             {
