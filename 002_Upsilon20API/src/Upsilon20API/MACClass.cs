@@ -56,7 +56,7 @@ namespace Upsilon20API
 
         public override object ReadModbusProtocol()
         {
-            return EasyModbus.ModbusClient.ConvertRegistersToString(_ReadModbusCallback(this.InputDataAddress, ModbusTables.FC04, this.RegisterCount), 0, 10);
+            return EasyModbus.ModbusClient.ConvertRegistersToString(_ReadModbusCallback(this.InputDataAddress, ModbusTables.FC04, this.RegisterCount), 0, this.RegisterCount * 2).TrimEnd('\0');
         }
 
         public override object ReadTextProtocol()
