@@ -97,8 +97,8 @@ namespace Upsilon20API
         public override object ReadTextProtocol()
         {
             string[] receivedData = this._SendReceive(this.Mnemonic);
-            this.microstepTransitionValues.User = double.Parse(receivedData[0]);
-            this.microstepTransitionValues.Real = double.Parse(receivedData[1]);
+            this.microstepTransitionValues.User = double.Parse(receivedData[0], CultureInfo.InvariantCulture);
+            this.microstepTransitionValues.Real = double.Parse(receivedData[1], CultureInfo.InvariantCulture);
             return this.microstepTransitionValues;
         }
 
@@ -108,7 +108,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float temperatureSensorSelect = (float)value;
+            float temperatureSensorSelect = Convert.ToSingle(value);
             _WriteModbusCallback(this.HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(temperatureSensorSelect));
         }
 
