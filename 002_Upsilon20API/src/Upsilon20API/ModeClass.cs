@@ -62,7 +62,7 @@ namespace Upsilon20API
         {
             try
             {
-                return (Mode)EasyModbus.ModbusClient.ConvertRegistersToInt(_ReadModbusCallback(this.HoldingDataAddress, ModbusTables.FC03, this.RegisterCount));
+                return (Mode)_ReadModbusCallback(this.HoldingDataAddress, ModbusTables.FC03, this.RegisterCount)[0];
             }
             catch (Exception)
             {
