@@ -58,7 +58,17 @@ namespace Upsilon20API
         {
             try
             {
-                return this._ReadModbusCallback(this.HoldingDataAddress, ModbusTables.FC03, this.RegisterCount)[0];
+                var registers = this._ReadModbusCallback(this.HoldingDataAddress, ModbusTables.FC03, this.RegisterCount);
+                string netmask = string.Empty;
+                foreach (var register in registers)
+                {
+                    if (register == 0)
+                    {
+                        break;
+                    }
+                    netmask += (char)register;
+                }
+                return netmask;
             }
             catch (Exception)
             {
@@ -81,8 +91,12 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            int netmask = Convert.ToInt32(value);
-            _WriteModbusCallback(this.HoldingDataAddress, ModbusTables.FC06, new int[] { netmask });
+            string netmask = value.ToString();
+            for (int i = 0; i < this.RegisterCount; i++)
+            {
+                int character = i < netmask.Length ? netmask[i] : 0;
+                _WriteModbusCallback(this.HoldingDataAddress + i, ModbusTables.FC06, new int[] { character });
+            }
         }
 
         public override void WriteTextProtocol(object value)
