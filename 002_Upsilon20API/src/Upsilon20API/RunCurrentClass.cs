@@ -108,7 +108,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float runCurrent = (float)value;
+            float runCurrent = Convert.ToSingle(value, CultureInfo.InvariantCulture);
             _WriteModbusCallback(this.HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(runCurrent));
         }
 
