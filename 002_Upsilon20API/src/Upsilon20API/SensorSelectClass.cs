@@ -62,7 +62,7 @@ namespace Upsilon20API
         {
             try
             {
-                return Convert.ToBoolean(_ReadModbusCallback(this.CoilDataAddress, ModbusTables.FC01, this.RegisterCount)[0]);
+                return (SMD3API.Tsel)Convert.ToInt32(_ReadModbusCallback(this.CoilDataAddress, ModbusTables.FC01, this.RegisterCount)[0]);
             }
             catch (Exception)
             {
