@@ -31,8 +31,8 @@ namespace Upsilon20API
             string[] rx;
             rx = _SendReceive(Mnemonic);
             if (rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
-            this.startFrequencyValues.User = double.Parse(rx[0]);
-            this.startFrequencyValues.Real = double.Parse(rx[1]);
+            this.startFrequencyValues.User = double.Parse(rx[0], CultureInfo.InvariantCulture);
+            this.startFrequencyValues.Real = double.Parse(rx[1], CultureInfo.InvariantCulture);
             if (this.startFrequencyValues.User > MaximumValue || this.startFrequencyValues.User < MinimumValue) throw new ArgumentOutOfRangeException();
             return startFrequencyValues;
         }
@@ -62,7 +62,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float float32value = (float)value;
+            float float32value = Convert.ToSingle(value);
             this._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(float32value));
         }
     }
