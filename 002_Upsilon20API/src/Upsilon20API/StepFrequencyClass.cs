@@ -31,8 +31,8 @@ namespace Upsilon20API
             string[] rx;
             rx = _SendReceive(Mnemonic);
             if (rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
-            this.stepFrequencyValues.User = double.Parse(rx[0]);
-            this.stepFrequencyValues.Real = double.Parse(rx[1]);
+            this.stepFrequencyValues.User = double.Parse(rx[0], CultureInfo.InvariantCulture);
+            this.stepFrequencyValues.Real = double.Parse(rx[1], CultureInfo.InvariantCulture);
             if (this.stepFrequencyValues.User > MaximumValue || this.stepFrequencyValues.User < MinimumValue) throw new ArgumentOutOfRangeException();
             return stepFrequencyValues;
         }
@@ -61,7 +61,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float float32value = (float)value;
+            float float32value = Convert.ToSingle(value, CultureInfo.InvariantCulture);
             this._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(float32value));
         }
     }
