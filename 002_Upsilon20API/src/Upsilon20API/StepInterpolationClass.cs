@@ -23,7 +23,7 @@ namespace Upsilon20API
         {
             try
             {
-                return Convert.ToBoolean(this._ReadModbusCallback(CoilDataAddress, ModbusTables.FC01, RegisterCount)[0]);
+                return (Interp)Convert.ToInt32(this._ReadModbusCallback(CoilDataAddress, ModbusTables.FC01, RegisterCount)[0]);
             }
             catch (System.Exception)
             {
