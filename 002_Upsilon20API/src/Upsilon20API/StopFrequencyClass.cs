@@ -30,8 +30,8 @@ namespace Upsilon20API
             string[] rx;
             rx = _SendReceive(Mnemonic);
             if (rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
-            this.stopFrequencyValues.User = double.Parse(rx[0]);
-            this.stopFrequencyValues.Real = double.Parse(rx[1]);
+            this.stopFrequencyValues.User = double.Parse(rx[0], CultureInfo.InvariantCulture);
+            this.stopFrequencyValues.Real = double.Parse(rx[1], CultureInfo.InvariantCulture);
             if (this.stopFrequencyValues.User > MaximumValue || this.stopFrequencyValues.User < MinimumValue) throw new ArgumentOutOfRangeException();
             return stopFrequencyValues;
         }
@@ -60,7 +60,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float float32value = (float)value;
+            float float32value = Convert.ToSingle(value);
             this._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(float32value));
         }
     }
