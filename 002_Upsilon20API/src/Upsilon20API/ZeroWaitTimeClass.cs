@@ -26,7 +26,7 @@ namespace Upsilon20API
             double result;
             string []rx;
             rx = _SendReceive(Mnemonic);
-            if (rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
+            if (rx.Length == 0 || rx[0].Contains("ERR")) throw new InvalidDataException(string.Join(",", rx));
             result = Convert.ToDouble(rx[0], CultureInfo.InvariantCulture);
             if (result > this.MaximumValue | result < this.MinimumValue) throw new ArgumentOutOfRangeException(string.Join(",", rx));
             return result;
@@ -58,7 +58,9 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float float32value = (float)value;
+            double valueDouble = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            if (valueDouble > this.MaximumValue || valueDouble < this.MinimumValue) throw new ArgumentOutOfRangeException();
+            float float32value = (float)valueDouble;
             this._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, EasyModbus.ModbusClient.ConvertFloatToRegisters(float32value));
         }
     }
