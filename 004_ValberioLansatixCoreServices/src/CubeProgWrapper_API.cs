@@ -72,7 +72,9 @@ namespace Valberio.Lansatix.Core.Services
         {
             IntPtr dfuList;
             int devNum = getDfuDeviceList(out dfuList);
-            return MarshalStructArray<dfuDeviceInfo>(dfuList, devNum);
+            var devices = MarshalStructArray<dfuDeviceInfo>(dfuList, devNum);
+            deleteInterfaceList();
+            return devices;
         }
 
         private static T[] MarshalStructArray<T>(IntPtr value, int length)
