@@ -47,6 +47,7 @@ namespace ValberioLansatix.Tests
         [InlineData("smd.RunCurrent()[0]", "No devices selected")]
         [InlineData("smd.MoveRelative(10)", "No devices selected")]
         [InlineData("smd.StartHome('up')", "Value not valid, set '+' for positive direction or '-' for negative direction")]
+        [InlineData("smd.Select([-1])", "Value -1 out of range")]
         public void ApiCallReachesTheApi(string script, string error)
         {
             var engine = new Engine().SetValue("smd", new ScriptingApi(null, new ObservableCollection<DeviceBaseClassViewModel>()));

@@ -175,7 +175,7 @@ public bool Select(int device)
             selectedDevice.Clear();
             for (int i = 0; i < devices.Count(); i++)
             {
-                if (devices[i] < _devices.Count())
+                if (devices[i] < _devices.Count() && devices[i] >= 0)
                 {
                     if (_devices[devices[i]].Device.Status != DeviceModel.State.Disconnected && _devices[devices[i]].DeviceType == CandidatesViewModel.ControllerType.SMD4)
                     {
@@ -285,6 +285,7 @@ public bool Select(int device)
                 if(device.Device.Metadata.Serial == serialNumber)
                 {
                     device.RemoveDeviceThroughScript();
+                    return !_devices.Contains(device);
                 }
             }
 
@@ -784,11 +785,11 @@ public bool Select(int device)
             {
                 throw new ArgumentException("No devices selected");
             }
-            if (!Enum.IsDefined(typeof(SMD3API.Mode), value))
+            if (!Enum.IsDefined(typeof(SMD3API.Jsmode), value))
             {
                 throw new ArgumentException("Value out of range");
             }
-            if (!Enum.IsDefined(typeof(Valberio.Equipment.SMD4Api.Mode), value))
+            if (!Enum.IsDefined(typeof(Valberio.Equipment.SMD4Api.JoystickMode), value))
             {
                 throw new ArgumentException("Value out of range");
             }
