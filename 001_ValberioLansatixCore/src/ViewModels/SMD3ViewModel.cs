@@ -442,7 +442,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                 {
                     for (int j = 0; j < devicesViewModel.StepMotors.Count; j++)
                     {
-                        if (devicesViewModel.StepMotors[j].Device.Name.Contains(devicesViewModel.NameIndex.ToString()))
+                        if (devicesViewModel.StepMotors.Any(d => d.Device.Name == "Device_" + devicesViewModel.NameIndex.ToString()))
                         {
                             devicesViewModel.NameIndex++;
                         }

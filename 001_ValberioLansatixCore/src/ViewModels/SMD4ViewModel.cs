@@ -353,7 +353,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                     {
                         for (int i = 0; i < devicesViewModel.StepMotors.Count; i++)
                         {
-                            if (devicesViewModel.StepMotors[i].Device.Name.Contains(devicesViewModel.NameIndex.ToString()))
+                            if (devicesViewModel.StepMotors.Any(d => d.Device.Name == "Device_" + devicesViewModel.NameIndex.ToString()))
                             {
                                 devicesViewModel.NameIndex++;
                             }
