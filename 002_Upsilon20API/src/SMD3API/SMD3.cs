@@ -1019,7 +1019,8 @@ namespace SMD3API
                         foreach (string s3 in rk3.GetSubKeyNames())
                         {
                             RegistryKey rk4 = rk3.OpenSubKey(s3).OpenSubKey("Device Parameters");
-                            validPorts.Add((string)rk4.GetValue("PortName"));
+                            if (rk4 != null)
+                                validPorts.Add((string)rk4.GetValue("PortName"));
                         }
                     }
                 }

@@ -1650,7 +1650,8 @@ namespace Upsilon20API
                         foreach (string s2 in rk3.GetSubKeyNames())
                         {
                             RegistryKey rk4 = rk3.OpenSubKey(s2).OpenSubKey("Device Parameters");
-                            names.Add((string)rk4.GetValue("PortName"));
+                            if (rk4 != null)
+                                names.Add((string)rk4.GetValue("PortName"));
                         }
                     }
                 }
