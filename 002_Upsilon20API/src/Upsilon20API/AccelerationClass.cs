@@ -80,7 +80,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float acceleration = (float)value;
+            float acceleration = Convert.ToSingle(value);
             _WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, ModbusClient.ConvertFloatToRegisters(acceleration));
         }
     }

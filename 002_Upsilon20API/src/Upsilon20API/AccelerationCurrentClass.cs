@@ -78,7 +78,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            float accelerationCurrent_A = (float)value;
+            float accelerationCurrent_A = Convert.ToSingle(value);
             _WriteModbusCallback(HoldingDataAddress, ModbusTables.FC16, ModbusClient.ConvertFloatToRegisters(accelerationCurrent_A));
         }
     }
