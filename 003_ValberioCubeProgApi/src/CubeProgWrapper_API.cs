@@ -128,7 +128,9 @@ namespace Valberio.CubeProgApi_1
         {
             IntPtr arrayPtr;
             int length = getDfuDeviceList(out arrayPtr);
-            return MarshalStructArray<dfuDeviceInfo>(arrayPtr, length);
+            var devices = MarshalStructArray<dfuDeviceInfo>(arrayPtr, length);
+            deleteInterfaceList();
+            return devices;
         }
 
         /* MarshalStructArray it's a function to read memory address wich contain, inside, DFU_DEVICE_LIST array structure on stm32 programmer_API
