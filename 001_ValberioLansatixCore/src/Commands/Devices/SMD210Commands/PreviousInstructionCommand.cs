@@ -20,9 +20,9 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
             {
                 _viewModel.LineNumber--;
                 _viewModel.DataGrid.SelectedIndex = _viewModel.LineNumber;
-                _viewModel.DataGrid.ScrollIntoView(_viewModel.DataGrid.Items[_viewModel.LineNumber]);
+                _viewModel.DataGrid.ScrollIntoView(_viewModel.DataGrid.SelectedItem);
                 _viewModel.DataGrid.UpdateLayout();
-                (_viewModel.DataGrid.ItemContainerGenerator.ContainerFromIndex(_viewModel.LineNumber) as DataGridRow)?.MoveFocus(
+                ((DataGridRow)_viewModel.DataGrid.ItemContainerGenerator.ContainerFromIndex(_viewModel.LineNumber))?.MoveFocus(
                      new TraversalRequest(FocusNavigationDirection.Next));
             }
         }
