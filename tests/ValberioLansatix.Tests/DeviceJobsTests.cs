@@ -29,7 +29,7 @@ namespace ValberioLansatix.Tests
                 smd3.Stop(); // StopMotionCommand
                 Assert.Equal(0, smd3.ActualStepFrequency);
 
-                // DisconnectCommand, then ConnectCommand: a serial that does not answer leaves no port open (S18c)
+                // DisconnectCommand, then ConnectCommand: a serial that does not answer leaves no port open
                 string port = smd3.PortName;
                 smd3.Disconnect();
                 Assert.False(smd3.ConnectSerialNumber(port, "00000-000"));

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ValberioLansatix.Tests
 {
-    // The device settings file that ExportSettingsCommand writes and ImportSettingsCommand reads (gaps/jobs.md J19). The commands
+    // The device settings file that ExportSettingsCommand writes and ImportSettingsCommand reads. The commands
     // themselves need the properties panel and a file dialog, which don't run under Mono; their file is a list of settings (SMD3)
     // or settingsSMD4, written with TypeNameHandling.All and read back with None.
     public class SettingsFileTests
