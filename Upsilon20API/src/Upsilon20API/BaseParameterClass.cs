@@ -52,5 +52,32 @@ namespace Upsilon20API
             }
         }
 
+        /// <summary>
+        /// Reads text held one character per register, up to the first zero register.
+        /// </summary>
+        protected string ReadModbusText(int dataAddress, int registerCount)
+        {
+            string text = string.Empty;
+            foreach (var register in _ReadModbusCallback(dataAddress, ModbusTables.FC03, registerCount))
+            {
+                if (register == 0)
+                {
+                    break;
+                }
+                text += (char)register;
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// Writes text one character per register (one fc06 write each), zeros after its end.
+        /// </summary>
+        protected void WriteModbusText(int dataAddress, int registerCount, string text)
+        {
+            for (int i = 0; i < registerCount; i++)
+            {
+                _WriteModbusCallback(dataAddress + i, ModbusTables.FC06, new int[] { i < text.Length ? text[i] : 0 });
+            }
+        }
     }
 }

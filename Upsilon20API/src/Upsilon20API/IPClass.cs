@@ -23,17 +23,7 @@ namespace Upsilon20API
         {
             try
             {
-                var registers = base._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount);
-                string address = "";
-                foreach (var register in registers)
-                {
-                    if (register == 0)
-                    {
-                        break;
-                    }
-                    address += (char)register;
-                }
-                return address;
+                return ReadModbusText(HoldingDataAddress, RegisterCount);
             }
             catch (Exception)
             {
@@ -55,14 +45,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            string text = Convert.ToString(value);
-            for (int i = 0; i < RegisterCount; i++)
-            {
-                int[] data = new int[1];
-
-                data[0] = i < text.Length ? text[i] : 0;
-                base._WriteModbusCallback(HoldingDataAddress + i, ModbusTables.FC06, data); //Do as fc06 writes, one register per character
-            }
+            WriteModbusText(HoldingDataAddress, RegisterCount, Convert.ToString(value));
         }
 
         public override void WriteTextProtocol(object value)

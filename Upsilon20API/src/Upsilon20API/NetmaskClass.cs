@@ -58,17 +58,7 @@ namespace Upsilon20API
         {
             try
             {
-                var registers = this._ReadModbusCallback(this.HoldingDataAddress, ModbusTables.FC03, this.RegisterCount);
-                string netmask = string.Empty;
-                foreach (var register in registers)
-                {
-                    if (register == 0)
-                    {
-                        break;
-                    }
-                    netmask += (char)register;
-                }
-                return netmask;
+                return this.ReadModbusText(this.HoldingDataAddress, this.RegisterCount);
             }
             catch (Exception)
             {
@@ -91,12 +81,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            string netmask = value.ToString();
-            for (int i = 0; i < this.RegisterCount; i++)
-            {
-                int character = i < netmask.Length ? netmask[i] : 0;
-                _WriteModbusCallback(this.HoldingDataAddress + i, ModbusTables.FC06, new int[] { character });
-            }
+            this.WriteModbusText(this.HoldingDataAddress, this.RegisterCount, value.ToString());
         }
 
         public override void WriteTextProtocol(object value)
