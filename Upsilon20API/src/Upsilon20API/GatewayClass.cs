@@ -26,7 +26,7 @@ namespace Upsilon20API
         {
             try
             {
-                return base._ReadModbusCallback(HoldingDataAddress, ModbusTables.FC03, RegisterCount)[0];
+                return ReadModbusText(HoldingDataAddress, RegisterCount);
             }
             catch (Exception)
             {
@@ -48,10 +48,7 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            int[] data = new int[1];
-
-            data[0] = Convert.ToInt32(value);
-            base._WriteModbusCallback(HoldingDataAddress, ModbusTables.FC06, data); //Do as an fc06 since it's a single register
+            WriteModbusText(HoldingDataAddress, RegisterCount, Convert.ToString(value));
         }
 
         public override void WriteTextProtocol(object value)
