@@ -147,15 +147,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 for (int f = 0; f < devicesViewModel.NGC3s.Count && !named; f++)
                 {
-                    bool taken = false;
-                    for (int r = 0; r < devicesViewModel.NGC3s.Count && !taken; r++)
-                    {
-                        if (devicesViewModel.NGC3s[r].Device.Name == "NGC3_" + devicesViewModel.NameIndex.ToString())
-                        {
-                            taken = true;
-                        }
-                    }
-                    if (taken)
+                    if (devicesViewModel.NGC3s.Any(d => d.Device.Name == "NGC3_" + devicesViewModel.NameIndex.ToString()))
                     {
                         devicesViewModel.NameIndex++;
                     }
