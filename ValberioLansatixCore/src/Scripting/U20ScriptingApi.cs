@@ -262,6 +262,11 @@ namespace Valberio.Lansatix.Core.Scripting
             for (int i = 0; i < res.Count(); i++)
             {
                 scriptCommandInQueue = true;
+                selectedDevice[i].smdService.Enqueue(() =>
+                {
+                    res[i] = selectedDevice[i].FirmwareVersion;
+                    scriptCommandInQueue = false;
+                });
                 WaitExecuteInstruction();
             }
 
