@@ -20,10 +20,13 @@ namespace Valberio.Lansatix.Core.Scripting
             _scriptingEngineService = scriptingEngineService;
         }
 
+        // A job that fails twice is dropped by the device's service and never clears the flag: a stop request ends the wait.
         public void WaitExecuteInstruction()
         {
             while(scriptCommandInQueue)
             {
+                if (_scriptingEngineService.State == ScriptingEngineService.EngineState.StopPending)
+                    throw new ScriptStoppedException();
                 System.Threading.Thread.Sleep(1);
             }
         }

@@ -29,10 +29,15 @@ namespace Valberio.Lansatix.Core.Scripting
             _scriptingEngineService = scriptingEngineService;
         }
 
+        // A job that fails twice is dropped by the device's service and never clears the flag: a stop request ends the wait.
         public void WaitExecuteInstruction()
         {
             while (scriptCommandInQueue == true)
+            {
+                if (_scriptingEngineService.State == ScriptingEngineService.EngineState.StopPending)
+                    throw new ScriptStoppedException();
                 Thread.Sleep(1);
+            }
         }
 
         public void WaitMotorMovingInstruction(DeviceBaseClassViewModel device)
