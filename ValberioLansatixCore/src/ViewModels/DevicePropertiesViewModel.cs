@@ -219,13 +219,16 @@ namespace Valberio.Lansatix.Core.ViewModels
             {
                 // Turning linking on copies the shared acceleration and start speed through the
                 // Deceleration and StopFrequency setters. They are therefore clamped, checked
-                // against the target speed and written to every selected device. Turning linking
-                // off leaves both values as they are.
+                // against the target speed and written to every selected device. Where the selected
+                // devices differ there is no shared value (null), and that one is not copied. Turning
+                // linking off leaves both values as they are.
                 linking = value;
                 if (linking)
                 {
-                    Deceleration = Acceleration;
-                    StopFrequency = StartFrequency;
+                    if (Acceleration != null)
+                        Deceleration = Acceleration;
+                    if (StartFrequency != null)
+                        StopFrequency = StartFrequency;
                 }
                 OnPropertyChanged(nameof(Linking));
             }
