@@ -692,6 +692,7 @@ namespace Valberio.Lansatix.Core.ViewModels
             missing = false;
             GetDeviceProperties();
             devicesViewModel.ReconnectedDevice(this);
+            WidgetTimer.Start();
         }
         private void ConnectionTimerTick(object sender, EventArgs e)
         {

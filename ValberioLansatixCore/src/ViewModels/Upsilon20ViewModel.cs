@@ -312,6 +312,7 @@ namespace Valberio.Lansatix.Core.ViewModels
         {
             missing = false;
             GetDeviceProperties();
+            WidgetTimer.Start();
         }
 
         private void ConnectionTimerTick(object sender, EventArgs e)
