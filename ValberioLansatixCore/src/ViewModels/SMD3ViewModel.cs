@@ -727,6 +727,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                             DeviceConnected = true;
                             Device.Status = DeviceModel.State.Ready;
                             deviceStateColor = "#5cb85c";
+                            StepsButtonTimer.Start();
                         }
                     }
                     else

@@ -512,6 +512,7 @@ namespace Valberio.Lansatix.Core.ViewModels
                                 DeviceConnected = true;
                                 Device.Status = DeviceModel.State.Ready;
                                 deviceStateColor = "#5cb85c";
+                                StepsButtonTimer.Start();
 
                                 if (device.smd4Controller.Local_Flags.Status.HasFlag(Equipment.SMD4Api.DeviceStatusFlag.EncoderNotReady))
                                 {
