@@ -46,11 +46,6 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
             catch (Exception e)
             {
                 var logfile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Valberio\Valberio Device Control\log.txt");
-                if (MessageBox.Show("An internal error has occurred, and this application will now close.\r\n\r\nDiagnostic info has been saved to '" + logfile + "'.\r\n\r\nClick ok to go to this location. Please consider emailing this file to support@devicecontrol.example so the crash can be investigated.", "SMD3") == MessageBoxResult.OK)
-                {
-                    Process.Start(Path.GetDirectoryName(logfile));
-                }
-
                 var output = new System.Text.StringBuilder();
                 output.AppendLine();
                 output.AppendLine();
@@ -58,6 +53,11 @@ namespace Valberio.Lansatix.Core.Commands.Devices.SMD210Commands
                 output.AppendLine(e.ToString());
                 Directory.CreateDirectory(Path.GetDirectoryName(logfile));
                 File.AppendAllText(logfile, output.ToString());
+
+                if (MessageBox.Show("An internal error has occurred, and this application will now close.\r\n\r\nDiagnostic info has been saved to '" + logfile + "'.\r\n\r\nClick ok to go to this location. Please consider emailing this file to support@devicecontrol.example so the crash can be investigated.", "SMD3") == MessageBoxResult.OK)
+                {
+                    Process.Start(Path.GetDirectoryName(logfile));
+                }
             }
         }
     }
