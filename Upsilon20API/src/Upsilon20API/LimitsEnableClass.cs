@@ -50,15 +50,10 @@ namespace Upsilon20API
 
         public override void WriteModbusProtocol(object value)
         {
-            var replies = base._SendReceive(Mnemonic, Convert.ToDouble(value).ToString());
+            int[] data = new int[1];
 
-            if (replies.Length != 0)
-            {
-                if (replies[0].Contains("ERR"))
-                {
-                    throw new InvalidDataException(string.Join(",", replies));
-                }
-            }
+            data[0] = Convert.ToInt32(value);
+            base._WriteModbusCallback(CoilDataAddress, ModbusTables.FC05, data);
         }
 
         public override void WriteTextProtocol(object value)
