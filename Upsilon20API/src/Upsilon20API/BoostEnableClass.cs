@@ -33,7 +33,7 @@ namespace Upsilon20API
 
         public override object ReadModbusProtocol()
         {
-            return new NotImplementedException();
+            throw new NotImplementedException();
         }
 
         public override object ReadTextProtocol()
