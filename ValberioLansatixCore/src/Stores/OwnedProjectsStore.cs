@@ -28,7 +28,7 @@ namespace Valberio.Lansatix.Core.Stores
         }
 
         /// <summary>
-        /// Builds a ProjectModel carrying the given name and raises ProjectChanged once.
+        /// Builds a ProjectModel carrying the given name, adds a project view model over it and raises ProjectChanged once.
         /// </summary>
         public void AddNewProject(string Name, ProjectsViewModel projectsViewModel)
         {
@@ -36,6 +36,7 @@ namespace Valberio.Lansatix.Core.Stores
             {
                 Name = Name
             };
+            _projects.Add(new ProjectViewModel(projectsViewModel.MainWindowViewModel, model) { Name = Name });
 
             OnProjectsChanged();
         }
