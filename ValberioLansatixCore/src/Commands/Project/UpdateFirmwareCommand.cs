@@ -196,10 +196,17 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 }
                 var filename = string.IsNullOrEmpty(disposition?.FileName) ? Path.GetFileName(_webClient.ResponseUri.LocalPath) : Path.GetFileName(disposition.FileName);
                 tempPath = Path.Combine(Path.GetTempPath(), filename);
+                // a file of that name left by an earlier download would make the move fail
+                File.Delete(tempPath);
                 File.Move(_tempFile, tempPath);
             }
             catch (Exception)
             {
+                model.Details = "Upgrade Failed";
+                model.ButtonMessage = "Retry";
+                _viewmodel.NotUpdating = true;
+                ShowUpgradeFailedMessage();
+                return;
             }
             Flash();
         }
