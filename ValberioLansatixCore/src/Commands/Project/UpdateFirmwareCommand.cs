@@ -293,7 +293,17 @@ namespace Valberio.Lansatix.Core.Commands.Project
                             catch (Exception)
                             {
                                 retries++;
-                                continue;
+                                if (retries < 2)
+                                {
+                                    continue;
+                                }
+                                uiDispatcher.Invoke(() =>
+                                {
+                                    model.Details = "Upgrade Failed";
+                                    model.ButtonMessage = "Retry";
+                                    _viewmodel.NotUpdating = true;
+                                    ShowUpgradeFailedMessage();
+                                });
                             }
 
                             break;
