@@ -2322,14 +2322,13 @@ namespace Valberio.Lansatix.Core.ViewModels
         #region Motion Control
         /// <summary>
         /// Acts only on a non-null value. Each selected device with any error flag gets an error
-        /// toast. Otherwise, unless the preset's name is exactly "none", SetProperty applies it to
-        /// the whole selection, followed by a success toast. Since SetProperty runs inside the
-        /// per-device loop, three devices without errors get the preset three times each.
+        /// toast. Otherwise, unless the preset's name is exactly "none", the preset is applied to
+        /// that device, followed by a success toast; a device with errors does not get it.
         /// Exceptions are caught and discarded without a message.
         /// </summary>
         [DisplayName("Mechanism preset")]
         [Description("Gets or sets the selected mechanism preset. Selecting an entry will immediately commit the changes required to setup for that mechanism. Upon restarting the device, or any event causing the properties panel to be refreshed, the preset box will revert to displaying selection 'None'. To save the changes made by selecting a preset, be sure to use the save to device function.")]
-        public Equipment.SMD4Api.MechPreset? Smd4MotionControlMechPreset { get => GetPropertyMultiLogic(x => x.Smd4MotionControlMechPreset); set { if (value is Equipment.SMD4Api.MechPreset) { try { foreach (var dev in SelectedDevices) { if (dev.Smd4ErrorFlags != Equipment.SMD4Api.DeviceErrorFlag.None) { _toastViewModel.ShowError("Preset failed to load. Clear faults and try again."); } else { if (value.ToString() != "none") { SetProperty(x => x.Smd4MotionControlMechPreset = value.Value); } _toastViewModel.ShowSuccess("Preset loaded successfully."); } } } catch (Exception) { } } } }
+        public Equipment.SMD4Api.MechPreset? Smd4MotionControlMechPreset { get => GetPropertyMultiLogic(x => x.Smd4MotionControlMechPreset); set { if (value is Equipment.SMD4Api.MechPreset) { try { foreach (var dev in SelectedDevices) { if (dev.Smd4ErrorFlags != Equipment.SMD4Api.DeviceErrorFlag.None) { _toastViewModel.ShowError("Preset failed to load. Clear faults and try again."); } else { if (value.ToString() != "none") { dev.Smd4MotionControlMechPreset = value.Value; OnPropertyChanged(nameof(Smd4MotionControlMechPreset)); } _toastViewModel.ShowSuccess("Preset loaded successfully."); } } } catch (Exception) { } } } }
 
         /// <summary>
         /// Scale used by the speed and acceleration setters to convert limits when units are not
