@@ -40,10 +40,18 @@ namespace Valberio.Lansatix.Core.Scripting
             }
         }
 
+        // Reads the flags again until the motor is in standby (the move has ended), or the script is stopped.
         public void WaitMotorMovingInstruction(DeviceBaseClassViewModel device)
         {
-            while (device.StandbyStatusFlag == true)
+            do
+            {
                 Thread.Sleep(1);
+                device.QueueFlags();
+                scriptCommandInQueue = true;
+                device.smdService.Enqueue(() => scriptCommandInQueue = false);
+                WaitExecuteInstruction();
+            }
+            while (device.StandbyStatusFlag == false && _scriptingEngineService.State != ScriptingEngineService.EngineState.StopPending);
         }
 
         public void Log(string text)
