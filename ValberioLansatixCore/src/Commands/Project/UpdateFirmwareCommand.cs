@@ -89,7 +89,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 // A .hex chosen with Browse is written as it is, instead of the download.
                 _viewmodel.NotUpdating = false;
                 tempPath = _viewmodel.FilePath;
-                Flash();
+                Task.Run(() => Flash());
             }
             else if (model.needsUpdate)
             {
@@ -208,7 +208,8 @@ namespace Valberio.Lansatix.Core.Commands.Project
                 ShowUpgradeFailedMessage();
                 return;
             }
-            Flash();
+            // Flash waits for the bootloader (seconds) and queries WMI: off the UI thread
+            Task.Run(() => Flash());
         }
 
         private void Flash()
@@ -385,11 +386,14 @@ namespace Valberio.Lansatix.Core.Commands.Project
             }
             catch (Exception)
             {
-                _viewmodel.logTimer.Stop();
-                ShowUpgradeFailedMessage();
-                model.Details = "Update Failed";
-                model.ButtonMessage = "Retry";
-                _viewmodel.NotUpdating = true;
+                uiDispatcher.Invoke(() =>
+                {
+                    _viewmodel.logTimer.Stop();
+                    ShowUpgradeFailedMessage();
+                    model.Details = "Update Failed";
+                    model.ButtonMessage = "Retry";
+                    _viewmodel.NotUpdating = true;
+                });
             }
         }
       }
