@@ -172,6 +172,15 @@ namespace Valberio.Lansatix.Core.Commands.Project
             Mk_MessageBox.Show("Firmware upgrade failed.\r\nIf the device will not reconnect after being power cycled, please contact Example Instruments Ltd. for support.", Mk_MessageBox.MessageBoxIcons.Error);
         }
 
+        // The device offers a retry and the failure message is shown; on the UI thread.
+        void UpgradeFailed()
+        {
+            model.Details = "Upgrade Failed";
+            model.ButtonMessage = "Retry";
+            _viewmodel.NotUpdating = true;
+            ShowUpgradeFailedMessage();
+        }
+
         private void WebClientOnDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             if (e.Cancelled)
@@ -180,10 +189,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             }
             if (e.Error != null)
             {
-                model.Details = "Upgrade Failed";
-                model.ButtonMessage = "Retry";
-                _viewmodel.NotUpdating = true;
-                ShowUpgradeFailedMessage();
+                UpgradeFailed();
                 return;
             }
             try
@@ -202,10 +208,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
             }
             catch (Exception)
             {
-                model.Details = "Upgrade Failed";
-                model.ButtonMessage = "Retry";
-                _viewmodel.NotUpdating = true;
-                ShowUpgradeFailedMessage();
+                UpgradeFailed();
                 return;
             }
             // Flash waits for the bootloader (seconds) and queries WMI: off the UI thread
@@ -298,13 +301,7 @@ namespace Valberio.Lansatix.Core.Commands.Project
                                 {
                                     continue;
                                 }
-                                uiDispatcher.Invoke(() =>
-                                {
-                                    model.Details = "Upgrade Failed";
-                                    model.ButtonMessage = "Retry";
-                                    _viewmodel.NotUpdating = true;
-                                    ShowUpgradeFailedMessage();
-                                });
+                                uiDispatcher.Invoke(UpgradeFailed);
                             }
 
                             break;
